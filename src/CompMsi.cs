@@ -4,7 +4,6 @@ using System.IO;
 
 
 using WELLERIX.Main;
-using KH = WELLERIX.Main.KeyHash;
 
 using Audit = WELLERIX.Main.Audit;
 
@@ -127,13 +126,13 @@ namespace WELLERIX.AppSuite
 		/// <summary>
 		/// Each AddErr replaces any earlier error; only the last one is kept.
 		/// </summary>
-		public XcpErr	AddErr (Exception x, string s, Audit.EnLvl lvl = Audit.EnLvl.Crit)
+		public XcpErr	AddErr (Exception x, string s, Audit.EnLvl lvl = Audit.EnLvl.Fault)
 			{
 			oXcpErr = new XcpErr (x, s, lvl);
 			return oXcpErr;
 			}
 
-		public XcpErr	AddErr (Exception x, Audit.EnLvl lvl = Audit.EnLvl.Crit)
+		public XcpErr	AddErr (Exception x, Audit.EnLvl lvl = Audit.EnLvl.Fault)
 			{
 			oXcpErr = new XcpErr (x, lvl);
 			return oXcpErr;

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 
 using WELLERIX.Main;
-using KH = WELLERIX.Main.KeyHash;
 
 using WELLERIX.AppSuite.Properties;
 
@@ -140,7 +139,7 @@ namespace WELLERIX.AppSuite
 
 			bGrowDat = bGrowLog = DoBkBfor = DoBkAftr = true;
 
-			tiRcvr = Program.bSqlFullRM ? WELLERIX.Main.ConnStr.EnRM.Full : WELLERIX.Main.ConnStr.EnRM.Simple;
+			tiRcvr = Program.bSqlFullRM ? WELLERIX.Main.ConnStr.EnRM.FULL : WELLERIX.Main.ConnStr.EnRM.SIMPLE;
 
 			// The database name is the source with the SQL folder and backslashes removed.
 			sDbOrig = sDbName = sSource.Replace (Program.sSqlFolder, null).Replace ("\\", null);

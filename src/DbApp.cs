@@ -5,7 +5,7 @@ using System.Data.SqlClient       ;
 using System.Diagnostics          ;
 using System.ServiceProcess       ;
 using System.Text                 ;
-using BralaRo.Hash              ;
+using TerraNova.Hash              ;
 
 namespace WELLERIX.AppSuite { using WELLERIX.Main              ;
     public class DbApp {
@@ -110,7 +110,7 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main              ;
                             // Start time is taken from the live process only for daemons
                             // registered to this machine whose service of the same name is
                             // running.
-                            if ( ux.tiModType == ModType.DAEMON 
+                            if ( ux.tiModType == ModType.WinSvc 
                               && string.Compare( ux.sHost, Utils.sMachine, true ) == 0 ) {
                                 foreach ( ServiceController sc in scs ) {
                                     if ( string.Compare( sc.ServiceName, ux.sModule, true ) == 0 ) {

@@ -37,6 +37,7 @@ namespace WELLERIX.AppSuite
 		Removed	= 4,
 		Warning	= 8,
 		Failure	= 16,
+		Missed	= 32,
 		}
 
 	/// <summary>

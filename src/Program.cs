@@ -771,7 +771,7 @@ namespace WELLERIX.AppSuite
 				}
 				catch( Exception x )
 				{
-					LogEx( x, Audit.EnLvl.Warn, Properties.Resources.ProgramErr_Hdds, _DriveInfo.Name, _DriveInfo.DriveType );
+					LogEx( x, Audit.EnLvl.Warning, Properties.Resources.ProgramErr_Hdds, _DriveInfo.Name, _DriveInfo.DriveType );
 				}
 
 				sbExtra.Clear();
@@ -882,12 +882,12 @@ namespace WELLERIX.AppSuite
 			switch( mt )
 			{
 				case ModType.Database:	return EnIcon.icoSql_DB;
-				case ModType.Service:	return EnIcon.icoWinSvc;
+				case ModType.WinSvc:	return EnIcon.icoWinSvc;
 				case ModType.WinForm:	return EnIcon.icoAppWpf;
 
 				case ModType.Console:	return EnIcon.icoApp_CO;
 
-				case ModType.WebForm:	return EnIcon.icoAppWeb;
+				case ModType.WebApp:	return EnIcon.icoAppWeb;
 				case ModType.Directory:	return EnIcon.icoAppDrd;
 
 				default: return EnIcon.icoAppWww;
@@ -912,7 +912,7 @@ namespace WELLERIX.AppSuite
 			}
 			catch( Exception x )
 			{
-				LogEx( x, Audit.EnLvl.Warn );
+				LogEx( x, Audit.EnLvl.Warning );
 			}
 		}
 
@@ -971,7 +971,7 @@ namespace WELLERIX.AppSuite
 				if ( lvl == Audit.EnLvl.Error )
 					 Audit.Err( Audit.En.Error, sVal );
 				else
-				if ( lvl == Audit.EnLvl.Warn )
+				if ( lvl == Audit.EnLvl.Warning )
 					 Audit.Wrn( Audit.En.Warn, sVal );
 				else
 				if ( lvl == Audit.EnLvl.Info )
@@ -992,7 +992,7 @@ namespace WELLERIX.AppSuite
 				if ( lvl != Audit.EnLvl.Info )
 					 AddErr( s );
 
-				if ( lvl != Audit.EnLvl.Warn || !bNoWarns )
+				if ( lvl != Audit.EnLvl.Warning || !bNoWarns )
 				{
 					// Messages without arguments use a plain message box; formatted ones use the
 					// error dialog.
@@ -1000,7 +1000,7 @@ namespace WELLERIX.AppSuite
 					{
 						MessageBoxIcon mbi = 
 							lvl == Audit.EnLvl.Fatal || lvl == Audit.EnLvl.Error ? MessageBoxIcon.Error :
-								lvl == Audit.EnLvl.Warn ? MessageBoxIcon.Warning :
+								lvl == Audit.EnLvl.Warning ? MessageBoxIcon.Warning :
 									lvl == Audit.EnLvl.Info ? MessageBoxIcon.Information : MessageBoxIcon.None;
 
 						MessageBox.Show( oFrmMain, s, Utils.sMsgTitle, MessageBoxButtons.OK, mbi );
@@ -1256,7 +1256,7 @@ namespace WELLERIX.AppSuite
 		}
 
 		// Returns True when done, False only on exception
-		public static bool SetConfigValue( string sValueName, object oValue, RegistryValueKind kind=RegistryValueKind.String )
+		public static bool SetConfigValue( string sValueName, object oValue = null, RegistryValueKind kind=RegistryValueKind.String )
 		{
 			bool bRet = false;
 
@@ -1547,7 +1547,7 @@ namespace WELLERIX.AppSuite
 			}
 			catch( Exception x )
 			{
-				LogEx( x, Audit.EnLvl.Warn );
+				LogEx( x, Audit.EnLvl.Warning );
 			}
 
 			return 0;
@@ -1916,7 +1916,7 @@ else
 				}
 				catch( Exception x )
 				{
-					LogEx( x, Audit.EnLvl.Warn );
+					LogEx( x, Audit.EnLvl.Warning );
 				}
 				finally
 				{

@@ -350,9 +350,9 @@ namespace WELLERIX.AppSuite
             if     (oPge is wpAction) wpComp.ShowItems ();
             else if(oPge is wpCompon)
             {
-                wpHost.IsInPath = Program.bUseSql;
+                ((IWizPage)wpHost).IsInPath = Program.bUseSql;
                 if (wpSize != null)
-                    wpSize.IsInPath = Program.bUseSql;
+                    ((IWizPage)wpSize).IsInPath = Program.bUseSql;
             }
 
             // Next skips pages that are not in the path. If none follow, it stops on the last
@@ -374,11 +374,11 @@ namespace WELLERIX.AppSuite
             StringBuilder sb = new StringBuilder ();
             using (new TerraNova.Utils.WaitCursor (this, false))
             {
-                sb.Append (wpActn.Summary);
-                sb.Append (wpComp.Summary);
-                sb.Append (wpHost.Summary);
+                sb.Append (((IWizPage)wpActn).Summary);
+                sb.Append (((IWizPage)wpComp).Summary);
+                sb.Append (((IWizPage)wpHost).Summary);
                 foreach (var pg in wpaData)
-                    sb.Append (pg.Summary);
+                    sb.Append (((IWizPage)pg).Summary);
                 Audit.WriteLine (Audit.EnPfx.OpGen, sb.ToString ());
 
                 // Moves from the summary page to the progress page by plain index, without the
@@ -1176,7 +1176,7 @@ namespace WELLERIX.AppSuite
                 {
                     // The shrink script runs only under the simple recovery model. A failure there
                     // is logged and does not change bOutcome.
-                    if (oSql.tiRcvr == ConnStr.EnRM.Simple)
+                    if (oSql.tiRcvr == ConnStr.EnRM.SIMPLE)
                     {
                         sFile = Program.sSqlFolder + Program.sSqlShrink;
                         wpPrgr.SetPrgrActn

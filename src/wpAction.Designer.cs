@@ -397,7 +397,7 @@ namespace WELLERIX.AppSuite {
       protected TextBox txTcpHost;
       protected Label lbTcpHost;
       protected Label lbVerConn;
-      private Button btLogPath;
+      private System.Windows.Forms.Button btLogPath;
       private TextBox txLogPath;
       private Label lbLogPath;
       private Label lbLogDay2;

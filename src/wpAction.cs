@@ -239,7 +239,7 @@ namespace WELLERIX.AppSuite {
          Program.bRst7984 = chRst7984.Checked;  // to avoid reset @ next access on remove required
          Audit.WriteLine( Audit.EnPfx.Sep, null );
          if ( !bAnyProg )
-            return Program.LogMsg( Audit.EnLvl.War, Properties.Resources.wpAction_Req );
+            return Program.LogMsg( Audit.EnLvl.Warning, Properties.Resources.wpAction_Req );
          Utils.TrimText( txTcpHost );
          Utils.TrimText( txLogPath );
          // Host and port must pass IsValidAddr and the log path must be non-empty, after trimming,
@@ -247,13 +247,13 @@ namespace WELLERIX.AppSuite {
          if ( !Comm.IsValidAddr( txTcpHost.Text, (int)udTcpPort.Value )
          ||   string.IsNullOrEmpty( txLogPath.Text )
             )
-            return Program.LogMsg( Audit.EnLvl.Wng, Main.Properties.Resources.dlgCfg_WrnRequired );
+            return Program.LogMsg( Audit.EnLvl.Warning, Main.Properties.Resources.dlgCfg_WrnRequired );
          // The bridge host may not be this machine's own name. The comparison ignores case and
          // does not catch an IP address or "localhost".
          if ( string.Compare( txTcpHost.Text, Environment.MachineName, ignoreCase:true )==0 )
-            return Program.LogMsg( Audit.EnLvl.Err, Main.Properties.Resources.dlgCfg_ttTcpHost );
+            return Program.LogMsg( Audit.EnLvl.Error, Main.Properties.Resources.dlgCfg_ttTcpHost );
          if ( !System.IO.Directory.Exists( txLogPath.Text ) )
-            return Program.LogMsg( Audit.EnLvl.Wng, Main.Properties.Resources.sErr_InvalidPath, txLogPath.Text );
+            return Program.LogMsg( Audit.EnLvl.Warning, Main.Properties.Resources.sErr_InvalidPath, txLogPath.Text );
          // The folder is normalised only after it is confirmed to exist, and that normalised text
          // is what gets stored.
          txLogPath.Text = Main.Utils.EnsureProperPath( txLogPath.Text );
@@ -279,13 +279,13 @@ namespace WELLERIX.AppSuite {
                Program.SetConfigValue( "sTcpHost", Utils.sTcpHost, Microsoft.Win32.RegistryValueKind.String );
                Program.SetConfigValue( "iTcpPort", Utils.iTcpPort, Microsoft.Win32.RegistryValueKind.DWord );
             } catch ( Exception oEx ) {
-               Program.LogEx( oEx, Audit.EnLvl.Err
+               Program.LogEx( oEx, Audit.EnLvl.Error
                              , Main.Properties.Resources.sErr_ConnNone
                              , Main.Properties.Resources.sMsg_7984_Bridge, Utils.sTcp7984
                              );
                return false;
             } finally {
-               Audit.Data( Comm.baLicAppID, Audit.EnLvl.Trc
+               Audit.Data( Comm.baLicAppID, Audit.EnLvl.Trace
                          , Properties.Resources.wpAction_Licenses );
                Audit.Trc( Audit.En.App, Main.Properties.Resources.sMsg_WiFiLic
                         , Comm.siLicMaxWFs, Comm.Lic7987str );

@@ -208,7 +208,7 @@ namespace WELLERIX.AppSuite
       }
 
       if (!bSelect)
-        return Program.LogMsg(WELLERIX.Main.Audit.EnLvl.Err, WELLERIX.AppSuite.Properties.Resources.wpComponent_Req);
+        return Program.LogMsg(WELLERIX.Main.Audit.EnLvl.Error, WELLERIX.AppSuite.Properties.Resources.wpComponent_Req);
 
       // Program.bUseSql is updated only when the page can proceed.
       Program.bUseSql = bSqlDb;

@@ -361,7 +361,7 @@ namespace WELLERIX.AppSuite
                     }
                     lvwItem.Items.Add( oItem );
                 }
-                Audit.WriteLine( Audit.EnPfx.Inf, oSttInst.ToString() );
+                Audit.WriteLine( Audit.EnPfx.Info, oSttInst.ToString() );
             }
 		}
 
@@ -409,7 +409,7 @@ namespace WELLERIX.AppSuite
                 }
             }
             catch( Exception e ) {
-                Program.LogEx( e, Audit.EnLvl.Xxx );
+                Program.LogEx( e, Audit.EnLvl.Error );
             }
             finally {
                 Utils.RegKeyClose( rkUnk );
@@ -450,7 +450,7 @@ namespace WELLERIX.AppSuite
                 bSucc = true;
             }
             catch( Exception e ) {
-                Program.LogEx( e, Audit.EnLvl.Xxx );
+                Program.LogEx( e, Audit.EnLvl.Error );
             }
             finally {
                 Utils.RegKeyClose( rkHKLM );

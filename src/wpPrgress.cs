@@ -109,7 +109,7 @@ namespace WELLERIX.AppSuite
 		public void AddPrgrDesc( string sDesc )
 		{	txDesc.Text += "\r\n" + sDesc;
 			txDesc.Update( );
-			Audit.Trc( Audit.En.deb, sDesc );
+			Audit.Trc( Audit.En.Debug, sDesc );
 		  }
 
 		protected override void Dispose( bool disposing )

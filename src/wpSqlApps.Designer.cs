@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 using System.ServiceProcess;
 using System.Windows.Forms;
 using WELLERIX.Main;
-using BralaRo.Utils;
+using TerraNova.Utils;
 
 namespace WELLERIX.AppSuite {
 public partial class wpSqlApps : UserControl, IWizPage {

@@ -5,7 +5,7 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Windows.Forms;
 using WELLERIX.Main;
-using BralaRo.Utils;
+using TerraNova.Utils;
 
 namespace WELLERIX.AppSuite {
 public partial class wpSqlApps: UserControl, IWizPage {
@@ -93,7 +93,7 @@ public partial class wpSqlApps: UserControl, IWizPage {
 			sDbSess += oProc.ToString();
 
 		// Do autostop stuff
-		Audit.Trc(Audit.En.trace, Properties.Resources.wpSqlApps_AutoStop, oSql.sDbName);
+		Audit.Trc(Audit.En.Trace, Properties.Resources.wpSqlApps_AutoStop, oSql.sDbName);
 		ServiceController[] aWinSvc;
 		try {
 			aWinSvc = ServiceController.GetServices();
@@ -130,7 +130,7 @@ public partial class wpSqlApps: UserControl, IWizPage {
 			}
 			}
 		catch (Exception e) {
-			Program.LogEx(e, Audit.EnLvl.reject);
+			Program.LogEx(e, Audit.EnLvl.Warning);
 			}
 
 		// With auto-skip on and no instance holding a connection, the page finishes after one pass
@@ -150,7 +150,7 @@ public partial class wpSqlApps: UserControl, IWizPage {
 
 		Thread.Sleep(1000);
 		Audit.WriteLine();
-		Audit.Trc(Audit.En.trace, Properties.Resources.wpSqlApps_Retry);
+		Audit.Trc(Audit.En.Trace, Properties.Resources.wpSqlApps_Retry);
 		}
 	WizCtl.EnableNext(true);
 	}
@@ -180,7 +180,7 @@ public partial class wpSqlApps: UserControl, IWizPage {
 	// LogMsg is called only when sessions remain, and its result decides whether the wizard
 	// proceeds.
 	return String.IsNullOrEmpty(sDbSess)
-	       || Program.LogMsg(Audit.EnLvl.suspend, String.Format(Properties.Resources.wpSqlApps_Req, oSql.sDbName, sDbSess));
+	       || Program.LogMsg(Audit.EnLvl.Warning, String.Format(Properties.Resources.wpSqlApps_Req, oSql.sDbName, sDbSess));
 	}
 	String IWizPage.Summary { get { return null; }}
 }}

@@ -276,12 +276,12 @@ namespace WELLERIX.AppSuite
       // Neither radio button starts checked, so this blocks Next until WpShow has selected a mode.
       bool b = rbDemo.Checked | rbProd.Checked;
       if (!b) 
-        return Program.LogMsg(Audit.EnLvl.ERR, Properties.Resources.wpSqlSize_Req);
-      else if (rbProd.Checked) Program.LogMsg(Audit.EnLvl.LOG, "Provision DB:\tPROD\t{0} units\t{1} users\t{2} pat/yr\t{3} calls/day\tRTLS|{4}\tRnd/Cln|{5}\t\tSize: {6:N0} B",
+        return Program.LogMsg(Audit.EnLvl.Error, Properties.Resources.wpSqlSize_Req);
+      else if (rbProd.Checked) Program.LogMsg(Audit.EnLvl.Trace, "Provision DB:\tPROD\t{0} units\t{1} users\t{2} pat/yr\t{3} calls/day\tRTLS|{4}\tRnd/Cln|{5}\t\tSize: {6:N0} B",
           ((Ut.ListItem)cbUnits.SelectedItem).idItem, ((Ut.ListItem)cbUsers.SelectedItem).idItem, 
           ((Ut.ListItem)cbPflow.SelectedItem).idItem, ((Ut.ListItem)cbCalls.SelectedItem).idItem,
           Utils.BoolToStr(chRtls.Checked), Utils.BoolToStr(chClin.Checked), ulSize);
-      else Program.LogMsg(Audit.EnLvl.LOG, "Provision DB:\tDEMO");
+      else Program.LogMsg(Audit.EnLvl.Trace, "Provision DB:\tDEMO");
       return b;   
       } //-------------------- END: IWizPage.CanProceed
 
