@@ -390,9 +390,9 @@ namespace WELLERIX.AppSuite
                     foreach( string sKey in rkUn.GetSubKeyNames() ) {
                         rkUnk = rkUn.OpenSubKey(sKey);
                         foreach ( CompMsi oMsi in Program.lsModule ) {
-                            // Uninstall subkeys are matched to components by exact product code.
-                            // The first match wins for each key.
-                            if( oMsi.ProdCode == sKey ) {
+                            // Uninstall subkeys are matched to components by product code, ignoring
+                            // case as registry key names do. The first match wins for each key.
+                            if( string.Compare( oMsi.ProdCode, sKey, true ) == 0 ) {
                                 Object oObj = rkUnk.GetValue( "DisplayVersion" );
                                 oMsi.sVerDet = oObj != null ? oObj.ToString() : null;
                                 oObj = rkUnk.GetValue( "InstallDate" );

@@ -45,7 +45,7 @@ namespace Microsoft.Web.Administration
 				pool.Enable32BitAppOnWin64 = (bool) x.Attribute( "enable32Bit" );
 				pool.ManagedPipelineMode = (ManagedPipelineMode) Enum.Parse( typeof(ManagedPipelineMode), (string) x.Attribute( "pipeline" ) );
 				pool.ManagedRuntimeVersion = (string) x.Attribute( "runtime" );
-				pool.Recycling.PeriodicRestart.Time = TimeSpan.Parse( (string) x.Attribute( "restart" ) );
+				pool.Recycling.PeriodicRestart.Time = (TimeSpan) x.Attribute( "restart" );
 			}
 
 			foreach ( XElement x in xRoot.Elements( "site" ) )
