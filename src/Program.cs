@@ -633,7 +633,12 @@ namespace WELLERIX.AppSuite
 						// shows the last one found.
 						sIPv6 = "  " + ip.ToString();
 
-						IPv6InterfaceProperties p6 = p.GetIPv6Properties();
+						IPv6InterfaceProperties p6 = null;
+
+						// Mono does not implement the IPv6 interface properties; the address
+						// itself is still listed.
+						try { p6 = p.GetIPv6Properties(); }
+						catch ( NotImplementedException ) { }
 
 						if ( p6 != null )
 						{

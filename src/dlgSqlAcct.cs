@@ -177,7 +177,7 @@ namespace WELLERIX.AppSuite
 		/// <summary>
 		/// Logins are trimmed, passwords are kept as typed. Unless all four boxes are non-empty,
 		/// the dialog stays open with no message. btAccept has no DialogResult, so OK is set only
-		/// here.
+		/// here, and the logins are handed on to the secure script's arguments.
 		/// </summary>
 		private void btAccept_Click(object sender, System.EventArgs e)
 		{	txRdrLogin.Text = txRdrLogin.Text.Trim( );
@@ -185,7 +185,11 @@ namespace WELLERIX.AppSuite
 
 			if ( (txRdrLogin.Text.Length > 0) && ( txRdrPword.Text.Length > 0)
 			  && (txWrtLogin.Text.Length > 0) && ( txWrtPword.Text.Length > 0))
-			{	DialogResult = DialogResult.OK;
+			{	Program.sRdrLogin = txRdrLogin.Text;
+				Program.sRdrPword = txRdrPword.Text;
+				Program.sWriLogin = txWrtLogin.Text;
+				Program.sWriPword = txWrtPword.Text;
+				DialogResult = DialogResult.OK;
 				Close( );
 			  }
 		  }

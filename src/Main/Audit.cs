@@ -57,6 +57,7 @@ namespace WELLERIX.Main
 		public static string sLogPath;
 		public static int iLogKeep;
 		private static string sLogFile;
+		private static TraceListener oListener;
 		private static readonly object oLock = new object ();
 
 		public static void Init (string[] asArg, string sPath, int iKeepDays, EnLvl lvl, int iFlushSecs)
@@ -71,7 +72,12 @@ namespace WELLERIX.Main
 					try { File.Delete (sOld); } catch (IOException) { }
 
 			sLogFile = string.Format ("{0}{1}_{2:yyyyMMdd}.log", sLogPath, Utils.sModule, DateTime.Now);
-			Trace.Listeners.Add (new TextWriterTraceListener (sLogFile));
+			if (oListener != null)
+				{
+				Trace.Listeners.Remove (oListener);
+				oListener.Close ();
+				}
+			Trace.Listeners.Add (oListener = new TextWriterTraceListener (sLogFile));
 			Trace.AutoFlush = true;
 			WriteLine (EnPfx.Section, "{0} v.{1}  {2}", Utils.sModule, Utils.sVersion, string.Join (" ", asArg));
 			}
