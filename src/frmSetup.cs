@@ -109,6 +109,9 @@ namespace WELLERIX.AppSuite
         // ---------------------------------------------------------------------
         private void frmSetup_FormClosing (Object sender, FormClosingEventArgs e)
         {
+            // Closing never waits on a page's field check; Mono checks the fields of every page,
+            // shown or not, when the window closes.
+            e.Cancel = false;
             Program.oSqlConn.InfoMessage -= oSqlConn_InfoMessage;
             Utils.SaveWndPos (this);
         } // frmSetup_FormClosing

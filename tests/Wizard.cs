@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using WELLERIX.AppSuite;
+using WELLERIX.Main;
+
+namespace Setup.Tests
+	{
+	/// <summary>
+	/// Runs Program.Main as the program starts, playing a script in its message loop. Every modal
+	/// dialog the script raises is answered and closed, its texts kept in Dialogs. The suite's
+	/// registry key is put back as it was found.
+	/// </summary>
+	internal static class Wizard
+		{
+		public static readonly List<string> Dialogs = new List<string> ();
+		public static DialogResult Answer = DialogResult.Yes;
+		public static string OutDir => AppDomain.CurrentDomain.BaseDirectory;
+
+		/// <summary>
+		/// The runner gives the test folder without the closing separator that a program's own
+		/// base folder has; the wizard appends file names to it.
+		/// </summary>
+		static Wizard ()
+			{
+			AppDomainSetup ads = (AppDomainSetup) typeof (AppDomain).GetProperty ("SetupInformationNoCopy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue (AppDomain.CurrentDomain);
+			if (!ads.ApplicationBase.EndsWith ("/"))
+				ads.ApplicationBase += "/";
+			}
+
+		private static readonly MethodInfo miMain = typeof (Program).GetMethod ("Main", BindingFlags.NonPublic | BindingFlags.Static);
+
+		/// <summary>
+		/// Setup.xml is read beside the running executable, which under the test runner is the
+		/// runner itself.
+		/// </summary>
+		public static void UseComponents (string sXml = null)
+			{
+			File.WriteAllText (Path.ChangeExtension (Application.ExecutablePath, ".xml"), sXml ?? File.ReadAllText (Path.Combine (OutDir, "Setup.xml")));
+			}
+
+		public static int Run (string[] asArg, Action<frmSetup> fnScript)
+			{
+			Exception oErr = null;
+			bool bRan = false;
+			Dialogs.Clear ();
+			Program.oFrmMain = null;
+			Program.lsLvi.Clear ();
+			Utils.IsStopRq = false;
+			if (!File.Exists (Path.ChangeExtension (Application.ExecutablePath, ".xml")))
+				UseComponents ();
+
+			System.Windows.Forms.Timer tmScript = new System.Windows.Forms.Timer { Interval = 200 };
+			System.Windows.Forms.Timer tmDialog = new System.Windows.Forms.Timer { Interval = 150 };
+			tmDialog.Tick += (s, e) => CloseDialogs ();
+			tmScript.Tick += (s, e) =>
+				{
+				frmSetup f = Program.oFrmMain;
+				if (f == null || !f.Visible || Application.OpenForms.Cast<Form> ().Any (d => d != f && d.Modal))
+					return;
+				tmScript.Stop ();
+				bRan = true;
+				// Init runs a second after the window shows; the form may not close before it.
+				try { WaitFor (() => Field<List<IWizPage>> (f, "wpaPage").Count > 2 || f.IsDisposed); fnScript (f); }
+				catch (Exception x) { oErr = x; }
+				if (!f.IsDisposed)
+					f.Close ();
+				};
+			tmScript.Start ();
+			tmDialog.Start ();
+			RegistrySnapshot oReg = new RegistrySnapshot (Utils.scSuitKey);
+			try
+				{
+				int iRet = (int) miMain.Invoke (null, new object[] { asArg });
+				if (!bRan && fnScript != null)
+					throw new Exception ("The wizard ended with " + iRet + " before its window showed: " + string.Join (" | ", Dialogs));
+				return iRet;
+				}
+			finally
+				{
+				tmScript.Dispose ();
+				tmDialog.Dispose ();
+				oReg.Restore ();
+				if (oErr != null)
+					throw new Exception ("Script failed", oErr);
+				}
+			}
+
+		private static void CloseDialogs ()
+			{
+			foreach (Form f in Application.OpenForms.Cast<Form> ().ToArray ())
+				if (f != Program.oFrmMain && f.Modal)
+					{
+					Dialogs.Add (string.Join ("\n", Texts (f)));
+					f.DialogResult = f.AcceptButton is System.Windows.Forms.Button && Answer == DialogResult.Yes ? ((System.Windows.Forms.Button) f.AcceptButton).DialogResult : Answer;
+					f.Close ();
+					}
+			}
+
+		private static IEnumerable<string> Texts (Control c)
+			{
+			yield return c.Text;
+			foreach (Control k in c.Controls)
+				foreach (string s in Texts (k))
+					yield return s;
+			}
+
+		/// <summary>
+		/// Pumps messages until the condition holds.
+		/// </summary>
+		public static void WaitFor (Func<bool> fnDone, int iMs = 60000)
+			{
+			DateTime dtEnd = DateTime.Now.AddMilliseconds (iMs);
+			while (!fnDone ())
+				{
+				if (DateTime.Now > dtEnd)
+					throw new TimeoutException ("The wizard did not get there in time.");
+				Application.DoEvents ();
+				Thread.Sleep (50);
+				}
+			}
+
+		public static T Field<T> (object o, string sName)
+			{
+			return (T) o.GetType ().GetField (sName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue (o);
+			}
+
+		public static IWizPage Page (frmSetup f)
+			{
+			return Field<List<IWizPage>> (f, "wpaPage")[Field<short> (f, "iCurPage")];
+			}
+
+		/// <summary>
+		/// Waits for Init, then clicks Next until the page of that type shows.
+		/// </summary>
+		public static T NextTo<T> (frmSetup f) where T : class
+			{
+			for (int i = 0; i < 20 && !(Page (f) is T); i++)
+				Click (f, "btNext");
+			return Page (f) as T;
+			}
+
+		public static void Click (Control c, string sButton)
+			{
+			Field<System.Windows.Forms.Button> (c, sButton).PerformClick ();
+			Application.DoEvents ();
+			}
+		}
+
+	/// <summary>
+	/// A registry key with its values and subkeys, written back by Restore.
+	/// </summary>
+	internal class RegistrySnapshot
+		{
+		private readonly string sKey;
+		private readonly Dictionary<string, Tuple<object, RegistryValueKind>> dcVal = new Dictionary<string, Tuple<object, RegistryValueKind>> ();
+		private readonly Dictionary<string, RegistrySnapshot> dcSub = new Dictionary<string, RegistrySnapshot> ();
+		private readonly bool bExists;
+
+		public RegistrySnapshot (string sKey)
+			{
+			this.sKey = sKey;
+			using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (sKey))
+				{
+				if (!(bExists = rk != null))
+					return;
+				foreach (string s in rk.GetValueNames ())
+					dcVal[s] = Tuple.Create (rk.GetValue (s), rk.GetValueKind (s));
+				foreach (string s in rk.GetSubKeyNames ())
+					dcSub[s] = new RegistrySnapshot (sKey + '\\' + s);
+				}
+			}
+
+		public void Restore ()
+			{
+			Registry.LocalMachine.DeleteSubKeyTree (sKey, false);
+			if (bExists)
+				Write ();
+			}
+
+		private void Write ()
+			{
+			using (RegistryKey rk = Registry.LocalMachine.CreateSubKey (sKey))
+				foreach (var kv in dcVal)
+					rk.SetValue (kv.Key, kv.Value.Item1, kv.Value.Item2);
+			foreach (RegistrySnapshot o in dcSub.Values)
+				o.Write ();
+			}
+		}
+	}
