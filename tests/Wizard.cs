@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -44,13 +45,17 @@ namespace Setup.Tests
 			File.WriteAllText (Path.ChangeExtension (Application.ExecutablePath, ".xml"), sXml ?? File.ReadAllText (Path.Combine (OutDir, "Setup.xml")));
 			}
 
-		public static int Run (string[] asArg, Action<frmSetup> fnScript)
+		public static int Run (string[] asArg, Action<frmSetup> fnScript, System.Action fnBefore = null)
 			{
 			Exception oErr = null;
 			bool bRan = false;
 			Dialogs.Clear ();
 			Program.oFrmMain = null;
 			Program.lsLvi.Clear ();
+			Program.lsXcpErr.Clear ();
+			// As a new process starts: no warnings suppressed, no choices made, no licence read.
+			Program.bNoWarns = Program.Is1stRun = Program.bRst7984 = Program.bRunWwwSvc = Program.bUseSql = false;
+			Array.Clear (Comm.baLicAppID, 0, Comm.baLicAppID.Length);
 			Utils.IsStopRq = false;
 			if (!File.Exists (Path.ChangeExtension (Application.ExecutablePath, ".xml")))
 				UseComponents ();
@@ -76,6 +81,7 @@ namespace Setup.Tests
 			RegistrySnapshot oReg = new RegistrySnapshot (Utils.scSuitKey);
 			try
 				{
+				fnBefore?.Invoke ();
 				int iRet = (int) miMain.Invoke (null, new object[] { asArg });
 				if (!bRan && fnScript != null)
 					throw new Exception ("The wizard ended with " + iRet + " before its window showed: " + string.Join (" | ", Dialogs));
@@ -105,6 +111,10 @@ namespace Setup.Tests
 		private static IEnumerable<string> Texts (Control c)
 			{
 			yield return c.Text;
+			// A message box draws its text itself.
+			FieldInfo fi = c.GetType ().GetField ("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (fi != null)
+				yield return (string) fi.GetValue (c);
 			foreach (Control k in c.Controls)
 				foreach (string s in Texts (k))
 					yield return s;
@@ -143,6 +153,24 @@ namespace Setup.Tests
 			for (int i = 0; i < 20 && !(Page (f) is T); i++)
 				Click (f, "btNext");
 			return Page (f) as T;
+			}
+
+		public static object Call (object o, string sMethod, params object[] aoArg)
+			{
+			return o.GetType ().GetMethod (sMethod, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke (o, aoArg);
+			}
+
+		/// <summary>
+		/// Runs a program as a user would from a shell (msiexec.exe, sc.exe on PATH) and gives its
+		/// exit code.
+		/// </summary>
+		public static int Exec (string sFile, string sArgs)
+			{
+			using (Process p = Process.Start (new ProcessStartInfo (sFile, sArgs) { UseShellExecute = false }))
+				{
+				p.WaitForExit ();
+				return p.ExitCode;
+				}
 			}
 
 		public static void Click (Control c, string sButton)

@@ -133,8 +133,12 @@ namespace WELLERIX.Main
 		public static void ViewLog ()
 			{
 			Trace.Flush ();
+			// Outside Windows a file opens through the desktop's xdg-open.
 			if (sLogFile != null)
-				Process.Start (sLogFile);
+				if (Environment.OSVersion.Platform == PlatformID.Unix)
+					Process.Start ("xdg-open", '"' + sLogFile + '"');
+				else
+					Process.Start (sLogFile);
 			}
 		}
 	}
