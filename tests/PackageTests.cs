@@ -102,12 +102,14 @@ namespace Setup.Tests
 					wpCompon wp = ActionTests.ToComponents (f, "radInstal");
 					License (scSvcPak, scWebPak);
 					Wizard.Field<CheckBox> (f, "chVerbose").Checked = true;
+					DateTime dtStart = DateTime.Now.AddSeconds (-1);
 					string sFinish = FinishText (Perform (f, wp, scSvcPak, scWebPak));
 					Assert.True (IsRegistered (Uninstall (scSvcPak)));
 					Assert.True (IsRegistered (@"SYSTEM\CurrentControlSet\Services\SELBEBEX"));
 					Assert.Contains ("WELLERIX SELBEBEX", sFinish);
 					Assert.Contains ("Installed", sFinish);
-					Assert.Equal (2, Directory.GetFiles (Audit.sLogPath, "*_msi.log").Count (s => File.GetLastWriteTime (s) > DateTime.Now.AddMinutes (-2)));
+					foreach (string sPak in new[] { scSvcPak, scWebPak })
+						Assert.Contains (Directory.GetFiles (Audit.sLogPath, "*_" + sPak.Replace (".msi", "_msi.log")), s => File.GetLastWriteTime (s) >= dtStart);
 					using (ServerManager sm = new ServerManager ())
 						Assert.Equal (ObjectState.Started, sm.ApplicationPools.Single (p => p.Name == "InfRetro_Web_AppPool").State);
 					});

@@ -45,6 +45,10 @@ namespace Setup.Tests
 			File.WriteAllText (Path.ChangeExtension (Application.ExecutablePath, ".xml"), sXml ?? File.ReadAllText (Path.Combine (OutDir, "Setup.xml")));
 			}
 
+		/// <summary>
+		/// fnBefore runs once the registry is saved, before the program starts; without a script
+		/// the program is expected to end before its window shows.
+		/// </summary>
 		public static int Run (string[] asArg, Action<frmSetup> fnScript, System.Action fnBefore = null)
 			{
 			Exception oErr = null;
@@ -71,7 +75,7 @@ namespace Setup.Tests
 				tmScript.Stop ();
 				bRan = true;
 				// Init runs a second after the window shows; the form may not close before it.
-				try { WaitFor (() => Field<List<IWizPage>> (f, "wpaPage").Count > 2 || f.IsDisposed); fnScript (f); }
+				try { WaitFor (() => Field<List<IWizPage>> (f, "wpaPage").Count > 2 || f.IsDisposed); fnScript?.Invoke (f); }
 				catch (Exception x) { oErr = x; }
 				if (!f.IsDisposed)
 					f.Close ();
@@ -91,6 +95,8 @@ namespace Setup.Tests
 				{
 				tmScript.Dispose ();
 				tmDialog.Dispose ();
+				// What the end of the process would do: the suite's key closes before it is put back.
+				Utils.RegKeysClose ();
 				oReg.Restore ();
 				if (oErr != null)
 					throw new Exception ("Script failed", oErr);
