@@ -963,7 +963,7 @@ namespace WELLERIX.AppSuite
                 sFile = oSql.sSource + Program.sSqlConfig;
                 // The config script is optional; when its file is absent, the step is skipped
                 // without error.
-                if (File.Exists (sFile))
+                if (File.Exists (Program.sAppPath + sFile))
                 {
                     if (!Program.ReadScript (sFile))
                         return false;
@@ -978,7 +978,7 @@ namespace WELLERIX.AppSuite
                 // The chosen database name is stored under the component's original name, so later
                 // runs can find it. Removal deletes this value.
                 Program.SetConfigValue (oSql.sDbOrig, oSql.sDbName);
-                Program.SetConfigValue ("bSingleDB", Program.bSingleDB);
+                Program.SetConfigValue ("bSingleDB", Program.bSingleDB.ToString ());
                 bOutcome = true;
             }
             catch (Exception ex)

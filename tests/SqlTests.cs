@@ -1,0 +1,328 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using WELLERIX.AppSuite;
+using WELLERIX.Main;
+using Xunit;
+
+namespace Setup.Tests
+	{
+	/// <summary>
+	/// The SQL jobs against the SQL Server stand-in, first run in single-DB mode: host, size and data
+	/// pages, summary, install, apps page, upgrade, a failing upgrade, remove. Each test drops the
+	/// database it made.
+	/// </summary>
+	[Collection ("Wizard")]
+	public class SqlTests
+		{
+		const string scDb = "db7900";
+		const string scSa = "Data Source=localhost;User ID=sa;Password=Sa!Passw0rd;Pooling=false";
+		static readonly string[] asReg = { "db7983", "bSingleDB", "sSqlConn" };
+		static readonly string sBkup = Path.Combine (Environment.GetEnvironmentVariable ("SQLSTANDIN_DATA") ?? "/tmp/stubs/mssql", "MSSQL", "Backup");
+		static string sPathDat, sPathLog;
+
+		static object Sql (string sSql, string sDb = "master")
+			{
+			using (SqlConnection c = new SqlConnection (scSa + ";Initial Catalog=" + sDb))
+			using (SqlCommand cmd = new SqlCommand (sSql, c))
+				{
+				c.Open ();
+				return cmd.ExecuteScalar ();
+				}
+			}
+
+		static bool DbExists () => Sql ("select count(*) from sys.databases where name = N'" + scDb + "'").ToString () == "1";
+
+		/// <summary>
+		/// Drops the test's database with its backups and forgets its registry values.
+		/// </summary>
+		static void Clean ()
+			{
+			Wizard.UseComponents ();
+			if (DbExists ())
+				Sql ("drop database [" + scDb + "]");
+			foreach (string s in Backups ())
+				File.Delete (s);
+			using (RegistryKey rk = Registry.LocalMachine.CreateSubKey (Utils.scSuitKey))
+				foreach (string s in asReg)
+					rk.DeleteValue (s, false);
+			}
+
+		static string[] Backups () => Directory.Exists (sBkup) ? Directory.GetFiles (sBkup, scDb + "-*.bak") : new string[0];
+
+		static string Items (IWizPage p) =>
+			string.Join ("\n", Wizard.Field<ListView> (p, "lvwItem").Items.Cast<ListViewItem> ().Select (i => string.Join ("|", i.SubItems.Cast<ListViewItem.ListViewSubItem> ().Select (s => s.Text))));
+
+		/// <summary>
+		/// From the start to page T with the action chosen and the database checked.
+		/// </summary>
+		static T To<T> (frmSetup f, string sAction) where T : class
+			{
+			Wizard.Field<RadioButton> (Wizard.NextTo<wpAction> (f), sAction).Checked = true;
+			foreach (ListViewItem i in Wizard.Field<ListView> (Wizard.NextTo<wpCompon> (f), "lvwItem").Items)
+				if (Program.lsModule[(int) i.Tag] is CompSql)
+					i.Checked = true;
+			return Wizard.NextTo<T> (f);
+			}
+
+		static void Perform (frmSetup f)
+			{
+			Wizard.NextTo<wpSummary> (f);
+			Wizard.Click (f, "btPerf");
+			Wizard.WaitFor (() => Wizard.Page (f) is wpZFinish, 180000);
+			}
+
+		/// <summary>
+		/// Installs the database through the wizard (Demo size) and keeps the registry values it
+		/// wrote, as the next start finds them.
+		/// </summary>
+		static void Install ()
+			{
+			object[] aoReg = new object[asReg.Length];
+			Wizard.Run (new string[0], f =>
+				{
+				To<wpSqlData> (f, "radInstal");
+				Perform (f);
+				Assert.Contains ("|Installed", Items (Wizard.Page (f)));
+				CompSql o = Program.lsModule.OfType<CompSql> ().Single ();
+				sPathDat = o.sPathDat;
+				sPathLog = o.sPathLog;
+				using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
+					for (int i = 0; i < asReg.Length; i++)
+						aoReg[i] = rk.GetValue (asReg[i]);
+				});
+			using (RegistryKey rk = Registry.LocalMachine.CreateSubKey (Utils.scSuitKey))
+				for (int i = 0; i < asReg.Length; i++)
+					rk.SetValue (asReg[i], aoReg[i]);
+			}
+
+		[Fact]
+		public void SqlHost_ListsTestsAndStoresConnection_RefusesBadInput ()
+			{
+			Clean ();
+			string sStored = null;
+			try
+				{
+				Wizard.Run (new[] { "/single" }, f =>
+					{
+					wpSqlHost p = To<wpSqlHost> (f, "radInstal");
+					ComboBox cb = Wizard.Field<ComboBox> (p, "cbSqlSrvr");
+					Wizard.Click (p, "btSqlSrvr");
+					Assert.Contains (Environment.MachineName, cb.Items.Cast<string> (), StringComparer.OrdinalIgnoreCase);
+
+					cb.Text = "";
+					Wizard.Click (f, "btNext");
+					Assert.Contains (Wizard.Dialogs, s => s.Contains ("SQL Server name"));
+					TextBox txPass = Wizard.Field<TextBox> (p, "txSqlPass");
+					string sPass = txPass.Text;
+					cb.Text = "localhost,1433";
+					txPass.Text = "wrong";
+					Wizard.Click (f, "btNext");
+					Assert.Contains (Wizard.Dialogs, s => s.Contains ("Login failed"));
+
+					txPass.Text = sPass;
+					Program.sSqlVerMin = "16.0";
+					Wizard.Click (f, "btNext");
+					Assert.Contains (Wizard.Dialogs, s => s.Contains ("or later is required"));
+					Assert.Same (p, Wizard.Page (f));
+
+					Program.sSqlVerMin = "10.0";
+					Wizard.Click (f, "btNext");
+					Assert.IsType<wpSqlSize> (Wizard.Page (f));
+					Assert.Contains ("Express Edition (64-bit)", Wizard.Field<TextBox> (p, "txSqlVers").Text);
+					Assert.NotEmpty (Wizard.Field<TextBox> (p, "txSqlPath").Text);
+					Assert.StartsWith ("Time offset: ", Wizard.Field<Label> (p, "lblSqlTzOff").Text);
+					using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
+						sStored = (string) rk.GetValue ("sSqlConn");
+					});
+				Assert.Contains ("localhost,1433", Crypto.Decrypt (sStored));
+				Assert.Equal (Program.bEncrypt, sStored != Crypto.Decrypt (sStored));
+
+				// The next start signs in with what was stored.
+				using (RegistryKey rk = Registry.LocalMachine.CreateSubKey (Utils.scSuitKey))
+					rk.SetValue ("sSqlConn", sStored);
+				Wizard.Run (new[] { "/single" }, f =>
+					Assert.Equal ("localhost,1433", Wizard.Field<ComboBox> (To<wpSqlHost> (f, "radInstal"), "cbSqlSrvr").Text));
+				}
+			finally { Clean (); }
+			}
+
+		[Fact]
+		public void SqlSizeDataSummary_SizesNameRulesRecoveryModelAndExistingDb ()
+			{
+			Clean ();
+			try
+				{
+				Sql ("create database [" + scDb + "]");
+				Wizard.Run (new string[0], f =>
+					{
+					wpSqlSize z = To<wpSqlSize> (f, "radInstal");
+					CompSql o = Program.lsModule.OfType<CompSql> ().Single ();
+					Assert.True (Wizard.Field<RadioButton> (z, "rbDemo").Checked);
+					Assert.Equal (new[] { 32, 8, 8, 8 }, new[] { o.iSizeDat, o.iGrowDat, o.iSizeLog, o.iGrowLog });
+					Assert.Equal (ConnStr.EnRM.SIMPLE, o.tiRcvr);
+					Wizard.Field<RadioButton> (z, "rbProd").Checked = true;
+					Assert.Equal (ConnStr.EnRM.FULL, o.tiRcvr);
+					Assert.Equal (Utils.BinaryRoundUp ((uint) o.iSizeDat), (uint) o.iSizeDat);
+					Assert.Equal (o.iSizeDat / 8, o.iSizeLog);
+					Assert.Equal (Math.Min (256, o.iSizeDat / 8), o.iGrowDat);
+					Assert.Equal (Math.Min (128, o.iSizeLog / 8), o.iGrowLog);
+					Assert.Contains ("FULL\tData: " + o.iSizeDat, Wizard.Field<TextBox> (z, "txParams").Text);
+
+					wpSqlData d = Wizard.NextTo<wpSqlData> (f);
+					TextBox tx = Wizard.Field<TextBox> (d, "txDbName");
+					ComboBox cbRm = Wizard.Field<ComboBox> (d, "cbDbRcvr");
+					// Leaving the name box checks it.
+					tx.Text = "1db";
+					Wizard.Field<System.Windows.Forms.Button> (f, "btNext").Select ();
+					Application.DoEvents ();
+					Assert.Contains (Wizard.Dialogs, s => s.Contains ("starts with a letter"));
+
+					tx.Text = scDb;
+					cbRm.SelectedItem = ConnStr.EnRM.BULK;
+					Wizard.Click (f, "btNext");
+					Assert.Contains (Wizard.Dialogs, s => s.Contains ("BULK_LOGGED"));
+					Assert.Same (d, Wizard.Page (f));
+
+					// FULL asks three times (Express edition); the existing database asks last.
+					cbRm.SelectedItem = ConnStr.EnRM.FULL;
+					Wizard.Dialogs.Clear ();
+					Wizard.Answer = DialogResult.No;
+					Wizard.Click (f, "btNext");
+					Assert.Single (Wizard.Dialogs, s => s.Contains ("Keep the FULL recovery model?"));
+					Assert.Same (d, Wizard.Page (f));
+					Wizard.Answer = DialogResult.Yes;
+					Wizard.Click (f, "btNext");
+					Assert.Equal (4, Wizard.Dialogs.Count (s => s.Contains ("Keep the FULL recovery model?")));
+					Assert.Contains ("already exists on localhost", Wizard.Dialogs.Last ());
+
+					string sSum = Items (Wizard.NextTo<wpSummary> (f));
+					Assert.Contains ("Express Edition (64-bit)", sSum);
+					Assert.Contains (Program.sSqlFldPath, sSum);
+					Assert.Contains ("[" + scDb + "]", sSum);
+					Assert.Contains ("5.20.9011|Install", sSum);
+					Assert.Contains (o.sPathDat + "|" + o.SizeDat (), sSum);
+					Assert.Contains (o.sPathLog + "|" + o.SizeLog (), sSum);
+					});
+				}
+			finally { Wizard.Answer = DialogResult.Yes; Clean (); }
+			}
+
+		[Fact]
+		public void Install_CreatesFilesBackupAndRegistry_NextStartDetectsIt ()
+			{
+			Clean ();
+			try
+				{
+				Install ();
+				Assert.True (File.Exists (sPathDat));
+				Assert.True (File.Exists (sPathLog));
+				Assert.Equal ("3", Sql ("select count(*) from dbo.tb_Config", scDb).ToString ());
+				Assert.Equal ("2", Sql ("select count(*) from sys.database_principals where name in (N'" + Program.sWriLogin + "', N'" + Program.sRdrLogin + "')", scDb).ToString ());
+				Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
+				using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
+					{
+					Assert.Equal (scDb, rk.GetValue ("db7983"));
+					Assert.Equal ("True", rk.GetValue ("bSingleDB"));
+					}
+				Wizard.Run (new string[0], f =>
+					{
+					string sDet = Items (Wizard.NextTo<wpDetect> (f));
+					Assert.Contains ("5.20.9011|5.20.9011", sDet);
+					Assert.Contains ("[" + scDb + "]", sDet);
+					Assert.Contains ("32", sDet);
+					});
+				}
+			finally { Clean (); }
+			}
+
+		[Fact]
+		public void Upgrade_AppsPageWaitsForSessions_ThenUpgradesOlderVersion ()
+			{
+			Clean ();
+			try
+				{
+				Install ();
+				Sql ("update dbo.tb_Version set siBuild = 9010", scDb);
+				foreach (string s in Backups ())
+					File.Delete (s);
+				SqlConnection cSess = new SqlConnection (scSa + ";Initial Catalog=" + scDb + ";Application Name=SELBEBEX.Svc");
+				cSess.Open ();
+				Wizard.Run (new string[0], f =>
+					{
+					Assert.Contains ("5.20.9010|", Items (Wizard.NextTo<wpDetect> (f)));
+					wpSqlApps a = To<wpSqlApps> (f, "radUpgrad");
+					string sApps = Items (a);
+					Assert.Contains ("Scheduler service", sApps);
+					Assert.Contains ("Camera viewer", sApps);
+					Assert.Equal (Wizard.Field<Label> (a, "lbl5").ForeColor, Wizard.Field<ListView> (a, "lvwItem").Items.Cast<ListViewItem> ().First (i => i.Text.Contains ("Scheduler")).ForeColor);
+					Wizard.Click (f, "btNext");
+					Assert.Contains (Wizard.Dialogs, s => s.Contains ("still has open sessions") && s.Contains ("SELBEBEX.Svc"));
+					Assert.Same (a, Wizard.Page (f));
+					cSess.Close ();
+					Wizard.Click (f, "btNext");
+					Assert.IsType<wpSummary> (Wizard.Page (f));
+					Perform (f);
+					Assert.Contains ("5.20.9011", Items (Wizard.Page (f)));
+					});
+				Assert.Equal ("9011", Sql ("select siBuild from dbo.tb_Version", scDb).ToString ());
+				Assert.Equal ("MULTI_USER", Sql ("select user_access_desc from sys.databases where name = N'" + scDb + "'"));
+				Assert.Contains (Backups (), s => s.EndsWith ("--520-9010.bak"));
+				Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
+				Wizard.Run (new string[0], f => Assert.Contains ("5.20.9011|5.20.9011", Items (Wizard.NextTo<wpDetect> (f))));
+				}
+			finally { SqlConnection.ClearAllPools (); Clean (); }
+			}
+
+		[Fact]
+		public void Upgrade_FailingBatchRollsBackAndFinishShowsScriptBatchError ()
+			{
+			Clean ();
+			string sBad = Path.Combine (Wizard.OutDir, "Sql", "db7983", "05209010.sql");
+			try
+				{
+				Install ();
+				Sql ("update dbo.tb_Version set siBuild = 9009", scDb);
+				File.WriteAllText (sBad, "use [{0}]\r\ngo\r\nupdate dbo.tb_Version set siBuild = 9010\r\ngo\r\nselect * from dbo.tb_Missing\r\ngo\r\n");
+				Wizard.Run (new string[0], f =>
+					{
+					To<wpSqlData> (f, "radUpgrad");
+					Perform (f);
+					string sFin = Items (Wizard.Page (f));
+					Assert.Contains ("05209010.sql: batch 3 of", sFin);
+					Assert.Contains ("tb_Missing", sFin);
+					});
+				Assert.Equal ("9009", Sql ("select siBuild from dbo.tb_Version", scDb).ToString ());
+				}
+			finally { File.Delete (sBad); Clean (); }
+			}
+
+		[Fact]
+		public void Remove_BacksUpDropsDeletesFilesAndRegistryName ()
+			{
+			Clean ();
+			try
+				{
+				Install ();
+				foreach (string s in Backups ())
+					File.Delete (s);
+				Wizard.Run (new string[0], f =>
+					{
+					To<wpSqlData> (f, "radRemove");
+					Perform (f);
+					Assert.Contains ("[" + scDb + "]", Items (Wizard.Page (f)));
+					Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
+					using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
+						Assert.Null (rk.GetValue ("db7983"));
+					});
+				Assert.False (DbExists ());
+				Assert.False (File.Exists (sPathDat));
+				Assert.False (File.Exists (sPathLog));
+				}
+			finally { Clean (); }
+			}
+		}
+	}
