@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.ServiceProcess;
 using System.Windows.Forms;
 using Microsoft.Web.Administration;
 using WELLERIX.AppSuite;
@@ -157,7 +158,7 @@ namespace Setup.Tests
 					Assert.False (IsRegistered (@"SYSTEM\CurrentControlSet\Services\SELBEBEX"));
 					Assert.Contains ("WELLERIX SELBEBEX", FinishText (wp));
 					Assert.Contains ("Removed", FinishText (wp));
-					Assert.Equal (0, Wizard.Exec ("sc.exe", "query J7984svc"));
+					Assert.Equal (ServiceControllerStatus.Running, new ServiceController ("J7984svc").Status);
 
 					Wizard.Call (wp, "lnkView_LinkClicked", null, null);
 					Wizard.Call (f, "lblVersion_DoubleClick", null, null);

@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.ServiceProcess;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using WELLERIX.AppSuite;
@@ -301,7 +302,7 @@ namespace Setup.Tests
 			}
 
 		[Fact]
-		public void Remove_BacksUpDropsDeletesFilesAndRegistryName ()
+		public void Remove_StopsW3svcBacksUpDropsDeletesFilesAndRegistryName ()
 			{
 			Clean ();
 			try
@@ -309,10 +310,17 @@ namespace Setup.Tests
 				Install ();
 				foreach (string s in Backups ())
 					File.Delete (s);
+				// The web portal runs on this machine: with bRunIisRst the apps page stops W3SVC.
+				Sql ("update dbo.tb_Module set dtStarted = getdate() where idModule = 5", scDb);
 				Wizard.Run (new string[0], f =>
 					{
+					Program.bRunIisRst = true;
 					To<wpSqlData> (f, "radRemove");
+					Wizard.NextTo<wpSummary> (f);
+					Assert.True (Program.bRunWwwSvc);
+					Assert.Equal (ServiceControllerStatus.Stopped, new ServiceController ("W3SVC").Status);
 					Perform (f);
+					Assert.Equal (ServiceControllerStatus.Running, new ServiceController ("W3SVC").Status);
 					Assert.Contains ("[" + scDb + "]", Items (Wizard.Page (f)));
 					Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
 					using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
