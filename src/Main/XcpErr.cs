@@ -13,7 +13,6 @@ namespace WELLERIX.Main
 		public readonly Exception oXcp;
 		public readonly string sText;
 		public readonly Audit.EnLvl eLvl;
-		public readonly DateTime dtWhen = DateTime.Now;
 
 		public XcpErr (string s, Audit.EnLvl lvl) : this (null, s, lvl) { }
 
