@@ -49,12 +49,6 @@ namespace Setup.Tests
 			return (wpZFinish) Wizard.Page (f);
 			}
 
-		static string FinishText (wpZFinish wp)
-			{
-			return string.Join ("\n", Wizard.Field<ListView> (wp, "lvwItem").Items.Cast<ListViewItem> ()
-				.Select (i => string.Join ("|", i.SubItems.Cast<ListViewItem.ListViewSubItem> ().Select (s => s.Text))));
-			}
-
 		/// <summary>
 		/// The licence the 7984 bridge would grant for these packages, set in this process only.
 		/// </summary>
@@ -76,8 +70,7 @@ namespace Setup.Tests
 				Wizard.UseComponents (File.ReadAllText (Wizard.OutDir + "Setup.xml").Replace ("</components>", "<component type=\"3\" src=\"Gone.J7988.msi\" /></components>"));
 				Wizard.Run (new string[0], f =>
 					{
-					string sList = string.Join ("\n", Wizard.Field<ListView> (Wizard.NextTo<wpDetect> (f), "lvwItem").Items.Cast<ListViewItem> ()
-						.Select (i => string.Join ("|", i.SubItems.Cast<ListViewItem.ListViewSubItem> ().Select (s => s.Text))));
+					string sList = Wizard.Items (Wizard.NextTo<wpDetect> (f));
 					CompMsi oSvc = Program.lsModule.Single (m => m.sSource == scSvcPak);
 					Assert.True (oSvc.IsInstalled);
 					Assert.Equal (oSvc.sVerMsi, oSvc.sVerDet);
@@ -104,7 +97,7 @@ namespace Setup.Tests
 					License (scSvcPak, scWebPak);
 					Wizard.Field<CheckBox> (f, "chVerbose").Checked = true;
 					DateTime dtStart = DateTime.Now.AddSeconds (-1);
-					string sFinish = FinishText (Perform (f, wp, scSvcPak, scWebPak));
+					string sFinish = Wizard.Items (Perform (f, wp, scSvcPak, scWebPak));
 					Assert.True (IsRegistered (Uninstall (scSvcPak)));
 					Assert.True (IsRegistered (@"SYSTEM\CurrentControlSet\Services\SELBEBEX"));
 					Assert.Contains ("WELLERIX SELBEBEX", sFinish);
@@ -156,8 +149,8 @@ namespace Setup.Tests
 					wpZFinish wp = Perform (f, ActionTests.ToComponents (f, "radRemove"), scSvcPak);
 					Assert.False (IsRegistered (Uninstall (scSvcPak)));
 					Assert.False (IsRegistered (@"SYSTEM\CurrentControlSet\Services\SELBEBEX"));
-					Assert.Contains ("WELLERIX SELBEBEX", FinishText (wp));
-					Assert.Contains ("Removed", FinishText (wp));
+					Assert.Contains ("WELLERIX SELBEBEX", Wizard.Items (wp));
+					Assert.Contains ("Removed", Wizard.Items (wp));
 					Assert.Equal (ServiceControllerStatus.Running, new ServiceController ("J7984svc").Status);
 
 					Wizard.Call (wp, "lnkView_LinkClicked", null, null);
@@ -189,7 +182,7 @@ namespace Setup.Tests
 					{
 					wpCompon wp = ActionTests.ToComponents (f, "radInstal");
 					License (scSvcPak);
-					Assert.Contains ("FAIL", FinishText (Perform (f, wp, scSvcPak)).ToUpper ());
+					Assert.Contains ("FAIL", Wizard.Items (Perform (f, wp, scSvcPak)).ToUpper ());
 					Assert.Contains ("SELBEBEX", Wizard.Dialogs.Last ());
 					Assert.False (IsRegistered (Uninstall (scSvcPak)));
 					});

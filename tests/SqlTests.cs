@@ -54,9 +54,6 @@ namespace Setup.Tests
 
 		static string[] Backups () => Directory.Exists (sBkup) ? Directory.GetFiles (sBkup, scDb + "-*.bak") : new string[0];
 
-		static string Items (IWizPage p) =>
-			string.Join ("\n", Wizard.Field<ListView> (p, "lvwItem").Items.Cast<ListViewItem> ().Select (i => string.Join ("|", i.SubItems.Cast<ListViewItem.ListViewSubItem> ().Select (s => s.Text))));
-
 		/// <summary>
 		/// From the start to page T with the action chosen and the database checked.
 		/// </summary>
@@ -87,7 +84,7 @@ namespace Setup.Tests
 				{
 				To<wpSqlData> (f, "radInstal");
 				Perform (f);
-				Assert.Contains ("|Installed", Items (Wizard.Page (f)));
+				Assert.Contains ("|Installed", Wizard.Items (Wizard.Page (f)));
 				CompSql o = Program.lsModule.OfType<CompSql> ().Single ();
 				sPathDat = o.sPathDat;
 				sPathLog = o.sPathLog;
@@ -200,7 +197,7 @@ namespace Setup.Tests
 					Assert.Equal (4, Wizard.Dialogs.Count (s => s.Contains ("Keep the FULL recovery model?")));
 					Assert.Contains ("already exists on localhost", Wizard.Dialogs.Last ());
 
-					string sSum = Items (Wizard.NextTo<wpSummary> (f));
+					string sSum = Wizard.Items (Wizard.NextTo<wpSummary> (f));
 					Assert.Contains ("Express Edition (64-bit)", sSum);
 					Assert.Contains (Program.sSqlFldPath, sSum);
 					Assert.Contains ("[" + scDb + "]", sSum);
@@ -231,7 +228,7 @@ namespace Setup.Tests
 					}
 				Wizard.Run (new string[0], f =>
 					{
-					string sDet = Items (Wizard.NextTo<wpDetect> (f));
+					string sDet = Wizard.Items (Wizard.NextTo<wpDetect> (f));
 					Assert.Contains ("5.20.9011|5.20.9011", sDet);
 					Assert.Contains ("[" + scDb + "]", sDet);
 					Assert.Contains ("32", sDet);
@@ -254,9 +251,9 @@ namespace Setup.Tests
 				cSess.Open ();
 				Wizard.Run (new string[0], f =>
 					{
-					Assert.Contains ("5.20.9010|", Items (Wizard.NextTo<wpDetect> (f)));
+					Assert.Contains ("5.20.9010|", Wizard.Items (Wizard.NextTo<wpDetect> (f)));
 					wpSqlApps a = To<wpSqlApps> (f, "radUpgrad");
-					string sApps = Items (a);
+					string sApps = Wizard.Items (a);
 					Assert.Contains ("Scheduler service", sApps);
 					Assert.Contains ("Camera viewer", sApps);
 					Assert.Equal (Wizard.Field<Label> (a, "lbl5").ForeColor, Wizard.Field<ListView> (a, "lvwItem").Items.Cast<ListViewItem> ().First (i => i.Text.Contains ("Scheduler")).ForeColor);
@@ -267,13 +264,13 @@ namespace Setup.Tests
 					Wizard.Click (f, "btNext");
 					Assert.IsType<wpSummary> (Wizard.Page (f));
 					Perform (f);
-					Assert.Contains ("5.20.9011", Items (Wizard.Page (f)));
+					Assert.Contains ("5.20.9011", Wizard.Items (Wizard.Page (f)));
 					});
 				Assert.Equal ("9011", Sql ("select siBuild from dbo.tb_Version", scDb).ToString ());
 				Assert.Equal ("MULTI_USER", Sql ("select user_access_desc from sys.databases where name = N'" + scDb + "'"));
 				Assert.Contains (Backups (), s => s.EndsWith ("--520-9010.bak"));
 				Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
-				Wizard.Run (new string[0], f => Assert.Contains ("5.20.9011|5.20.9011", Items (Wizard.NextTo<wpDetect> (f))));
+				Wizard.Run (new string[0], f => Assert.Contains ("5.20.9011|5.20.9011", Wizard.Items (Wizard.NextTo<wpDetect> (f))));
 				}
 			finally { SqlConnection.ClearAllPools (); Clean (); }
 			}
@@ -292,7 +289,7 @@ namespace Setup.Tests
 					{
 					To<wpSqlData> (f, "radUpgrad");
 					Perform (f);
-					string sFin = Items (Wizard.Page (f));
+					string sFin = Wizard.Items (Wizard.Page (f));
 					Assert.Contains ("05209010.sql: batch 3 of", sFin);
 					Assert.Contains ("tb_Missing", sFin);
 					});
@@ -321,7 +318,7 @@ namespace Setup.Tests
 					Assert.Equal (ServiceControllerStatus.Stopped, new ServiceController ("W3SVC").Status);
 					Perform (f);
 					Assert.Equal (ServiceControllerStatus.Running, new ServiceController ("W3SVC").Status);
-					Assert.Contains ("[" + scDb + "]", Items (Wizard.Page (f)));
+					Assert.Contains ("[" + scDb + "]", Wizard.Items (Wizard.Page (f)));
 					Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
 					using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
 						Assert.Null (rk.GetValue ("db7983"));

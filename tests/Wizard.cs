@@ -146,6 +146,15 @@ namespace Setup.Tests
 			return (T) o.GetType ().GetField (sName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue (o);
 			}
 
+		/// <summary>
+		/// A page's list, a line a row, its cells joined by '|'.
+		/// </summary>
+		public static string Items (object oPage)
+			{
+			return string.Join ("\n", Field<ListView> (oPage, "lvwItem").Items.Cast<ListViewItem> ()
+				.Select (i => string.Join ("|", i.SubItems.Cast<ListViewItem.ListViewSubItem> ().Select (s => s.Text))));
+			}
+
 		public static IWizPage Page (frmSetup f)
 			{
 			return Field<List<IWizPage>> (f, "wpaPage")[Field<short> (f, "iCurPage")];
