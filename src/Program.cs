@@ -913,7 +913,11 @@ namespace WELLERIX.AppSuite
 		{
 			try
 			{
-				Process.Start( GetConfigValue( sUrlValue ) );
+				// Outside Windows an address opens through the desktop's xdg-open.
+				if( Environment.OSVersion.Platform == PlatformID.Unix )
+					Process.Start( "xdg-open", '"' + GetConfigValue( sUrlValue ) + '"' );
+				else
+					Process.Start( GetConfigValue( sUrlValue ) );
 			}
 			catch( Exception x )
 			{

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceProcess;
 using System.Windows.Forms;
 using Microsoft.Web.Administration;
@@ -19,7 +20,7 @@ namespace Setup.Tests
 		{
 		const string scSvcPak = "SELBEBEX.J7985.msi", scWebPak = "InfRetro_Web.J7986.msi";
 
-		static string ProductCode (string sPak)
+		internal static string ProductCode (string sPak)
 			{
 			uint iRet;
 			return Program.GetMsiProp (Wizard.OutDir + sPak, "ProductCode", out iRet);
@@ -129,24 +130,21 @@ namespace Setup.Tests
 		[Fact]
 		public void Remove_StopsServiceAndBridgeAroundRemoval_AndFinishOpensLog ()
 			{
-			string sOpened = Path.Combine (Path.GetTempPath (), "xdg-open.args");
-			string sPath = Environment.GetEnvironmentVariable ("PATH");
 			Assert.Equal (0, Wizard.Exec ("msiexec.exe", "/i \"" + Wizard.OutDir + scSvcPak + "\" /qb"));
 			Assert.Equal (0, Wizard.Exec ("sc.exe", "start SELBEBEX"));
+			// View log opens the file through xdg-open.
+			using (XdgOpenRecorder oXdg = new XdgOpenRecorder ())
 			try
 				{
-				// View log opens the file through xdg-open: this one only records what it is given.
-				Directory.CreateDirectory (Path.GetTempPath () + "xdg");
-				File.WriteAllText (Path.GetTempPath () + "xdg/xdg-open", "#!/bin/sh\necho \"$@\" >> " + sOpened + "\n");
-				Wizard.Exec ("chmod", "+x " + Path.GetTempPath () + "xdg/xdg-open");
-				File.Delete (sOpened);
-				Environment.SetEnvironmentVariable ("PATH", Path.GetTempPath () + "xdg:" + sPath);
-
 				Wizard.Run (new string[0], f =>
 					{
+					// The day's log holds earlier runs too: only what this run writes is read.
+					string sLog = (string) typeof (Audit).GetField ("sLogFile", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null);
+					long lRunStart = new FileInfo (sLog).Length;
 					wpAction wpA = Wizard.NextTo<wpAction> (f);
+					Wizard.Field<RadioButton> (wpA, "radRemove").Checked = true;
 					Wizard.Field<CheckBox> (wpA, "chRst7984").Checked = true;
-					wpZFinish wp = Perform (f, ActionTests.ToComponents (f, "radRemove"), scSvcPak);
+					wpZFinish wp = Perform (f, Wizard.NextTo<wpCompon> (f), scSvcPak);
 					Assert.False (IsRegistered (Uninstall (scSvcPak)));
 					Assert.False (IsRegistered (@"SYSTEM\CurrentControlSet\Services\SELBEBEX"));
 					Assert.Contains ("WELLERIX SELBEBEX", Wizard.Items (wp));
@@ -155,18 +153,20 @@ namespace Setup.Tests
 
 					Wizard.Call (wp, "lnkView_LinkClicked", null, null);
 					Wizard.Call (f, "lblVersion_DoubleClick", null, null);
-					Wizard.WaitFor (() => File.Exists (sOpened) && File.ReadAllLines (sOpened).Length == 2);
-					string sLog = File.ReadAllLines (sOpened)[0];
-					Assert.StartsWith (Audit.sLogPath, sLog);
-					string sText = File.ReadAllText (sLog);
+					Assert.Equal (new[] { sLog, sLog }, oXdg.Opened (2));
+					string sText;
+					using (StreamReader sr = new StreamReader (sLog))
+						{
+						sr.BaseStream.Seek (lRunStart, SeekOrigin.Begin);
+						sText = sr.ReadToEnd ();
+						}
 					Assert.Contains ("Removing product " + ProductCode (scSvcPak), sText);
-					Assert.Contains (WELLERIX.Main.Properties.Resources.sMsg_Stopping, sText);
-					Assert.Contains (WELLERIX.Main.Properties.Resources.sMsg_Starting, sText);
+					Assert.Contains (string.Format (Resources.frmSetup_WinSvcCtrl, WELLERIX.Main.Properties.Resources.sMsg_Stopping, "7984 Bridge", Utils.sTcpHost), sText);
+					Assert.Contains (string.Format (Resources.frmSetup_WinSvcCtrl, WELLERIX.Main.Properties.Resources.sMsg_Starting, "7984 Bridge", Utils.sTcpHost), sText);
 					});
 				}
 			finally
 				{
-				Environment.SetEnvironmentVariable ("PATH", sPath);
 				Wizard.Exec ("msiexec.exe", "/x " + ProductCode (scSvcPak) + " /qb");
 				}
 			}

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -155,6 +157,8 @@ namespace Setup.Tests
 			try
 				{
 				Sql ("create database [" + scDb + "]");
+				// The documentation pages open through xdg-open.
+				using (XdgOpenRecorder oXdg = new XdgOpenRecorder ())
 				Wizard.Run (new string[0], f =>
 					{
 					wpSqlSize z = To<wpSqlSize> (f, "radInstal");
@@ -190,12 +194,17 @@ namespace Setup.Tests
 					Wizard.Dialogs.Clear ();
 					Wizard.Answer = DialogResult.No;
 					Wizard.Click (f, "btNext");
-					Assert.Single (Wizard.Dialogs, s => s.Contains ("Keep the FULL recovery model?"));
+					Assert.Contains ("Keep the FULL recovery model?", Assert.Single (Wizard.Dialogs));
 					Assert.Same (d, Wizard.Page (f));
 					Wizard.Answer = DialogResult.Yes;
 					Wizard.Click (f, "btNext");
 					Assert.Equal (4, Wizard.Dialogs.Count (s => s.Contains ("Keep the FULL recovery model?")));
 					Assert.Contains ("already exists on localhost", Wizard.Dialogs.Last ());
+					Assert.Equal (5, Wizard.Dialogs.Count);
+					// Each confirmation opens its page first; the link opens the first again.
+					Wizard.Call (d, "lnkMsdn_LinkClicked", null, null);
+					Assert.Equal (new[] { "sUrlMsdn", "sUrlMsdn", "sUrlOlas", "sUrlDefs", "sUrlMsdn" }.Select (k => Program.GetConfigValue (k)), oXdg.Opened (5));
+					Assert.Equal (5, Wizard.Dialogs.Count);
 
 					string sSum = Wizard.Items (Wizard.NextTo<wpSummary> (f));
 					Assert.Contains ("Express Edition (64-bit)", sSum);
@@ -299,7 +308,7 @@ namespace Setup.Tests
 			}
 
 		[Fact]
-		public void Remove_StopsW3svcBacksUpDropsDeletesFilesAndRegistryName ()
+		public void Remove_AppsPageStopsServiceAndW3svc_BacksUpDropsDeletesFilesAndRegistryName ()
 			{
 			Clean ();
 			try
@@ -309,11 +318,26 @@ namespace Setup.Tests
 					File.Delete (s);
 				// The web portal runs on this machine: with bRunIisRst the apps page stops W3SVC.
 				Sql ("update dbo.tb_Module set dtStarted = getdate() where idModule = 5", scDb);
+				// The scheduler service registered in the database runs here: the apps page shows
+				// its start time and stops it.
+				Assert.Equal (0, Wizard.Exec ("msiexec.exe", "/i \"" + Wizard.OutDir + "SELBEBEX.J7985.msi\" /qb"));
+				Assert.Equal (0, Wizard.Exec ("sc.exe", "start SELBEBEX"));
+				DateTime dtSvc = Process.GetProcessesByName ("SELBEBEX").Single ().StartTime;
 				Wizard.Run (new string[0], f =>
 					{
 					Program.bRunIisRst = true;
+					// The apps page lists, stops the service and, going on by itself, lists again: the
+					// list is read each time it is drawn.
+					wpSqlApps a = Wizard.Field<List<IWizPage>> (f, "wpaPage").OfType<wpSqlApps> ().Single ();
+					ListView lvw = Wizard.Field<ListView> (a, "lvwItem");
+					ListViewItem lviSvc = null;
+					lvw.Invalidated += (s, e) => lviSvc = lviSvc ?? lvw.Items.Cast<ListViewItem> ().FirstOrDefault (i => i.Text == "Scheduler service" && i.SubItems[3].Text != "");
 					To<wpSqlData> (f, "radRemove");
 					Wizard.NextTo<wpSummary> (f);
+					Assert.Equal (dtSvc.ToString ("yyyy-MMM-dd HH:mm"), lviSvc.SubItems[3].Text);
+					Assert.Equal (Wizard.Field<Label> (a, "lbl6").ForeColor, lviSvc.ForeColor);
+					Assert.Equal (ServiceControllerStatus.Stopped, new ServiceController ("SELBEBEX").Status);
+					Assert.Empty (Wizard.Dialogs);
 					Assert.True (Program.bRunWwwSvc);
 					Assert.Equal (ServiceControllerStatus.Stopped, new ServiceController ("W3SVC").Status);
 					Perform (f);
@@ -327,7 +351,11 @@ namespace Setup.Tests
 				Assert.False (File.Exists (sPathDat));
 				Assert.False (File.Exists (sPathLog));
 				}
-			finally { Clean (); }
+			finally
+				{
+				Wizard.Exec ("msiexec.exe", "/x " + PackageTests.ProductCode ("SELBEBEX.J7985.msi") + " /qb");
+				Clean ();
+				}
 			}
 		}
 	}

@@ -196,6 +196,39 @@ namespace Setup.Tests
 		}
 
 	/// <summary>
+	/// Puts an xdg-open first on PATH that only records what it is given, a line a call; Dispose
+	/// puts PATH back.
+	/// </summary>
+	internal sealed class XdgOpenRecorder : IDisposable
+		{
+		private readonly string sDir = Path.Combine (Path.GetTempPath (), "xdg"), sPath = Environment.GetEnvironmentVariable ("PATH");
+		private readonly string sFile = Path.Combine (Path.GetTempPath (), "xdg-open.args");
+
+		public XdgOpenRecorder ()
+			{
+			Directory.CreateDirectory (sDir);
+			File.WriteAllText (sDir + "/xdg-open", "#!/bin/sh\necho \"$@\" >> " + sFile + "\n");
+			Wizard.Exec ("chmod", "+x " + sDir + "/xdg-open");
+			File.Delete (sFile);
+			Environment.SetEnvironmentVariable ("PATH", sDir + ":" + sPath);
+			}
+
+		/// <summary>
+		/// Waits for that many calls (xdg-open is not waited for) and gives what they were given.
+		/// </summary>
+		public string[] Opened (int iCount)
+			{
+			Wizard.WaitFor (() => File.Exists (sFile) && File.ReadAllLines (sFile).Length >= iCount);
+			return File.ReadAllLines (sFile);
+			}
+
+		public void Dispose ()
+			{
+			Environment.SetEnvironmentVariable ("PATH", sPath);
+			}
+		}
+
+	/// <summary>
 	/// A registry key with its values and subkeys, written back by Restore.
 	/// </summary>
 	internal class RegistrySnapshot
