@@ -10,14 +10,15 @@ for s in "$REPO"/stubs/*/start.sh; do
 done
 
 # Runs a command on $DISPLAY, or on an Xvfb of its own (open to this machine's users, as the
-# wizard run as another user must reach it) when there is none.
+# wizard run as another user must reach it) when there is none; that Xvfb is stopped whether the
+# command passes or fails.
 with_display() {
 	if [ -n "$DISPLAY" ]; then "$@"; return; fi
-	local n=90 xvfb rc
+	local n=90 xvfb rc=0
 	while [ -e /tmp/.X11-unix/X$n ] || [ -e /tmp/.X$n-lock ]; do n=$((n + 1)); done
 	Xvfb :$n -screen 0 1280x1024x24 >/dev/null 2>&1 & xvfb=$!
 	while [ ! -e /tmp/.X11-unix/X$n ]; do sleep 0.2; done
-	DISPLAY=:$n "$@"; rc=$?
+	DISPLAY=:$n "$@" || rc=$?
 	kill $xvfb
 	return $rc
 }

@@ -31,7 +31,7 @@ namespace Setup.Tests
 				Assert.All (Program.lsModule.Where (m => m.IsMsiPak), m => Assert.False (m.IsLicensed));
 				Assert.True (Program.lsModule.Single (m => m.IsSqlDb).IsLicensed);
 				Assert.Contains (lvw.Items.Cast<ListViewItem> (), i => i.SubItems[3].Text == Resources.wpDetect_NoLicense);
-				});
+				}, Wizard.NoDatabase);
 			}
 
 		[Fact]
@@ -80,7 +80,7 @@ namespace Setup.Tests
 				Wizard.Click (f, "btNext");
 				Assert.Same (wp, Wizard.Page (f));
 				Assert.Contains (Resources.wpComponent_Req, Wizard.Dialogs.Last ());
-				});
+				}, Wizard.NoDatabase);
 			}
 		}
 	}

@@ -71,11 +71,10 @@ namespace Setup.Tests
 		[Fact]
 		public void Settings_FirstRunIsSingleDb_ArgumentsOverride ()
 			{
-			Wizard.Run (new[] { "/multi" }, f => Assert.True (Program.Is1stRun && !Program.bSingleDB));
-			Wizard.Run (new string[0], f => Assert.True (!Program.Is1stRun && !Program.bSingleDB),
-				() => { using (RegistryKey rk = Suite ()) rk.SetValue ("db7983", "db7900"); });
-			Wizard.Run (new[] { "/single" }, f => Assert.True (!Program.Is1stRun && Program.bSingleDB),
-				() => { using (RegistryKey rk = Suite ()) rk.SetValue ("db7983", "db7900"); });
+			Wizard.Run (new[] { "/multi" }, f => Assert.True (Program.Is1stRun && !Program.bSingleDB), Wizard.NoDatabase);
+			System.Action fnRegistered = () => { Wizard.NoDatabase (); using (RegistryKey rk = Suite ()) rk.SetValue ("db7983", "db7900"); };
+			Wizard.Run (new string[0], f => Assert.True (!Program.Is1stRun && !Program.bSingleDB), fnRegistered);
+			Wizard.Run (new[] { "/single" }, f => Assert.True (!Program.Is1stRun && Program.bSingleDB), fnRegistered);
 			}
 		}
 	}

@@ -15,17 +15,30 @@ namespace Setup.Tests
 	{
 	/// <summary>
 	/// The SQL jobs against the SQL Server stand-in, first run in single-DB mode: host, size and data
-	/// pages, summary, install, apps page, upgrade, a failing upgrade, remove. Each test drops the
-	/// database it made.
+	/// pages, summary, install, apps page, upgrade, a failing upgrade, remove. Each test works on a
+	/// database of its own name, typed on the SQL data page, drops it with its backups, and puts
+	/// the suite's registry key back as it found it: the databases that the wizard installed stay.
 	/// </summary>
 	[Collection ("Wizard")]
-	public class SqlTests
+	public class SqlTests : IDisposable
 		{
-		const string scDb = "db7900";
+		const string scDb = "dbSetupTests";
 		const string scSa = "Data Source=localhost;User ID=sa;Password=Sa!Passw0rd;Pooling=false";
 		static readonly string[] asReg = { "db7983", "bSingleDB", "sSqlConn" };
 		static readonly string sBkup = Path.Combine (Environment.GetEnvironmentVariable ("SQLSTANDIN_DATA") ?? "/tmp/stubs/mssql", "MSSQL", "Backup");
 		static string sPathDat, sPathLog;
+		private readonly RegistrySnapshot oReg = new RegistrySnapshot (Utils.scSuitKey);
+
+		public SqlTests ()
+			{
+			Clean ();
+			}
+
+		public void Dispose ()
+			{
+			Clean ();
+			oReg.Restore ();
+			}
 
 		static object Sql (string sSql, string sDb = "master")
 			{
@@ -40,7 +53,7 @@ namespace Setup.Tests
 		static bool DbExists () => Sql ("select count(*) from sys.databases where name = N'" + scDb + "'").ToString () == "1";
 
 		/// <summary>
-		/// Drops the test's database with its backups and forgets its registry values.
+		/// Drops the test's database with its backups; no database is registered.
 		/// </summary>
 		static void Clean ()
 			{
@@ -49,9 +62,7 @@ namespace Setup.Tests
 				Sql ("drop database [" + scDb + "]");
 			foreach (string s in Backups ())
 				File.Delete (s);
-			using (RegistryKey rk = Registry.LocalMachine.CreateSubKey (Utils.scSuitKey))
-				foreach (string s in asReg)
-					rk.DeleteValue (s, false);
+			Wizard.NoDatabase ();
 			}
 
 		static string[] Backups () => Directory.Exists (sBkup) ? Directory.GetFiles (sBkup, scDb + "-*.bak") : new string[0];
@@ -76,15 +87,15 @@ namespace Setup.Tests
 			}
 
 		/// <summary>
-		/// Installs the database through the wizard (Demo size) and keeps the registry values it
-		/// wrote, as the next start finds them.
+		/// Installs the test's database through the wizard (Demo size) and keeps the registry
+		/// values it wrote, as the next start finds them.
 		/// </summary>
 		static void Install ()
 			{
 			object[] aoReg = new object[asReg.Length];
 			Wizard.Run (new string[0], f =>
 				{
-				To<wpSqlData> (f, "radInstal");
+				Wizard.Field<TextBox> (To<wpSqlData> (f, "radInstal"), "txDbName").Text = scDb;
 				Perform (f);
 				Assert.Contains ("|Installed", Wizard.Items (Wizard.Page (f)));
 				CompSql o = Program.lsModule.OfType<CompSql> ().Single ();
@@ -102,58 +113,52 @@ namespace Setup.Tests
 		[Fact]
 		public void SqlHost_ListsTestsAndStoresConnection_RefusesBadInput ()
 			{
-			Clean ();
 			string sStored = null;
-			try
+			Wizard.Run (new[] { "/single" }, f =>
 				{
-				Wizard.Run (new[] { "/single" }, f =>
-					{
-					wpSqlHost p = To<wpSqlHost> (f, "radInstal");
-					ComboBox cb = Wizard.Field<ComboBox> (p, "cbSqlSrvr");
-					Wizard.Click (p, "btSqlSrvr");
-					Assert.Contains (Environment.MachineName, cb.Items.Cast<string> (), StringComparer.OrdinalIgnoreCase);
+				wpSqlHost p = To<wpSqlHost> (f, "radInstal");
+				ComboBox cb = Wizard.Field<ComboBox> (p, "cbSqlSrvr");
+				Wizard.Click (p, "btSqlSrvr");
+				Assert.Contains (Environment.MachineName, cb.Items.Cast<string> (), StringComparer.OrdinalIgnoreCase);
 
-					cb.Text = "";
-					Wizard.Click (f, "btNext");
-					Assert.Contains (Wizard.Dialogs, s => s.Contains ("SQL Server name"));
-					TextBox txPass = Wizard.Field<TextBox> (p, "txSqlPass");
-					string sPass = txPass.Text;
-					cb.Text = "localhost,1433";
-					txPass.Text = "wrong";
-					Wizard.Click (f, "btNext");
-					Assert.Contains (Wizard.Dialogs, s => s.Contains ("Login failed"));
+				cb.Text = "";
+				Wizard.Click (f, "btNext");
+				Assert.Contains (Wizard.Dialogs, s => s.Contains ("SQL Server name"));
+				TextBox txPass = Wizard.Field<TextBox> (p, "txSqlPass");
+				string sPass = txPass.Text;
+				cb.Text = "localhost,1433";
+				txPass.Text = "wrong";
+				Wizard.Click (f, "btNext");
+				Assert.Contains (Wizard.Dialogs, s => s.Contains ("Login failed"));
 
-					txPass.Text = sPass;
-					Program.sSqlVerMin = "16.0";
-					Wizard.Click (f, "btNext");
-					Assert.Contains (Wizard.Dialogs, s => s.Contains ("or later is required"));
-					Assert.Same (p, Wizard.Page (f));
+				txPass.Text = sPass;
+				Program.sSqlVerMin = "16.0";
+				Wizard.Click (f, "btNext");
+				Assert.Contains (Wizard.Dialogs, s => s.Contains ("or later is required"));
+				Assert.Same (p, Wizard.Page (f));
 
-					Program.sSqlVerMin = "10.0";
-					Wizard.Click (f, "btNext");
-					Assert.IsType<wpSqlSize> (Wizard.Page (f));
-					Assert.Contains ("Express Edition (64-bit)", Wizard.Field<TextBox> (p, "txSqlVers").Text);
-					Assert.NotEmpty (Wizard.Field<TextBox> (p, "txSqlPath").Text);
-					Assert.StartsWith ("Time offset: ", Wizard.Field<Label> (p, "lblSqlTzOff").Text);
-					using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
-						sStored = (string) rk.GetValue ("sSqlConn");
-					});
-				Assert.Contains ("localhost,1433", Crypto.Decrypt (sStored));
-				Assert.Equal (Program.bEncrypt, sStored != Crypto.Decrypt (sStored));
+				Program.sSqlVerMin = "10.0";
+				Wizard.Click (f, "btNext");
+				Assert.IsType<wpSqlSize> (Wizard.Page (f));
+				Assert.Contains ("Express Edition (64-bit)", Wizard.Field<TextBox> (p, "txSqlVers").Text);
+				Assert.NotEmpty (Wizard.Field<TextBox> (p, "txSqlPath").Text);
+				Assert.StartsWith ("Time offset: ", Wizard.Field<Label> (p, "lblSqlTzOff").Text);
+				using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
+					sStored = (string) rk.GetValue ("sSqlConn");
+				});
+			Assert.Contains ("localhost,1433", Crypto.Decrypt (sStored));
+			Assert.Equal (Program.bEncrypt, sStored != Crypto.Decrypt (sStored));
 
-				// The next start signs in with what was stored.
-				using (RegistryKey rk = Registry.LocalMachine.CreateSubKey (Utils.scSuitKey))
-					rk.SetValue ("sSqlConn", sStored);
-				Wizard.Run (new[] { "/single" }, f =>
-					Assert.Equal ("localhost,1433", Wizard.Field<ComboBox> (To<wpSqlHost> (f, "radInstal"), "cbSqlSrvr").Text));
-				}
-			finally { Clean (); }
+			// The next start signs in with what was stored.
+			using (RegistryKey rk = Registry.LocalMachine.CreateSubKey (Utils.scSuitKey))
+				rk.SetValue ("sSqlConn", sStored);
+			Wizard.Run (new[] { "/single" }, f =>
+				Assert.Equal ("localhost,1433", Wizard.Field<ComboBox> (To<wpSqlHost> (f, "radInstal"), "cbSqlSrvr").Text));
 			}
 
 		[Fact]
 		public void SqlSizeDataSummary_SizesNameRulesRecoveryModelAndExistingDb ()
 			{
-			Clean ();
 			try
 				{
 				Sql ("create database [" + scDb + "]");
@@ -215,41 +220,35 @@ namespace Setup.Tests
 					Assert.Contains (o.sPathLog + "|" + o.SizeLog (), sSum);
 					});
 				}
-			finally { Wizard.Answer = DialogResult.Yes; Clean (); }
+			finally { Wizard.Answer = DialogResult.Yes; }
 			}
 
 		[Fact]
 		public void Install_CreatesFilesBackupAndRegistry_NextStartDetectsIt ()
 			{
-			Clean ();
-			try
+			Install ();
+			Assert.True (File.Exists (sPathDat));
+			Assert.True (File.Exists (sPathLog));
+			Assert.Equal ("3", Sql ("select count(*) from dbo.tb_Config", scDb).ToString ());
+			Assert.Equal ("2", Sql ("select count(*) from sys.database_principals where name in (N'" + Program.sWriLogin + "', N'" + Program.sRdrLogin + "')", scDb).ToString ());
+			Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
+			using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
 				{
-				Install ();
-				Assert.True (File.Exists (sPathDat));
-				Assert.True (File.Exists (sPathLog));
-				Assert.Equal ("3", Sql ("select count(*) from dbo.tb_Config", scDb).ToString ());
-				Assert.Equal ("2", Sql ("select count(*) from sys.database_principals where name in (N'" + Program.sWriLogin + "', N'" + Program.sRdrLogin + "')", scDb).ToString ());
-				Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
-				using (RegistryKey rk = Registry.LocalMachine.OpenSubKey (Utils.scSuitKey))
-					{
-					Assert.Equal (scDb, rk.GetValue ("db7983"));
-					Assert.Equal ("True", rk.GetValue ("bSingleDB"));
-					}
-				Wizard.Run (new string[0], f =>
-					{
-					string sDet = Wizard.Items (Wizard.NextTo<wpDetect> (f));
-					Assert.Contains ("5.20.9011|5.20.9011", sDet);
-					Assert.Contains ("[" + scDb + "]", sDet);
-					Assert.Contains ("32", sDet);
-					});
+				Assert.Equal (scDb, rk.GetValue ("db7983"));
+				Assert.Equal ("True", rk.GetValue ("bSingleDB"));
 				}
-			finally { Clean (); }
+			Wizard.Run (new string[0], f =>
+				{
+				string sDet = Wizard.Items (Wizard.NextTo<wpDetect> (f));
+				Assert.Contains ("5.20.9011|5.20.9011", sDet);
+				Assert.Contains ("[" + scDb + "]", sDet);
+				Assert.Contains ("32", sDet);
+				});
 			}
 
 		[Fact]
 		public void Upgrade_AppsPageWaitsForSessions_ThenUpgradesOlderVersion ()
 			{
-			Clean ();
 			try
 				{
 				Install ();
@@ -281,13 +280,12 @@ namespace Setup.Tests
 				Assert.Contains (Backups (), s => s.EndsWith ("--520-9011.bak"));
 				Wizard.Run (new string[0], f => Assert.Contains ("5.20.9011|5.20.9011", Wizard.Items (Wizard.NextTo<wpDetect> (f))));
 				}
-			finally { SqlConnection.ClearAllPools (); Clean (); }
+			finally { SqlConnection.ClearAllPools (); }
 			}
 
 		[Fact]
 		public void Upgrade_FailingBatchRollsBackAndFinishShowsScriptBatchError ()
 			{
-			Clean ();
 			string sBad = Path.Combine (Wizard.OutDir, "Sql", "db7983", "05209010.sql");
 			try
 				{
@@ -304,13 +302,12 @@ namespace Setup.Tests
 					});
 				Assert.Equal ("9009", Sql ("select siBuild from dbo.tb_Version", scDb).ToString ());
 				}
-			finally { File.Delete (sBad); Clean (); }
+			finally { File.Delete (sBad); }
 			}
 
 		[Fact]
 		public void Remove_AppsPageStopsServiceAndW3svc_BacksUpDropsDeletesFilesAndRegistryName ()
 			{
-			Clean ();
 			try
 				{
 				Install ();
@@ -354,7 +351,6 @@ namespace Setup.Tests
 			finally
 				{
 				Wizard.Exec ("msiexec.exe", "/x " + PackageTests.ProductCode ("SELBEBEX.J7985.msi") + " /qb");
-				Clean ();
 				}
 			}
 		}

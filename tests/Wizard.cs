@@ -103,6 +103,17 @@ namespace Setup.Tests
 				}
 			}
 
+		/// <summary>
+		/// As where no database is registered: the suite key loses the database names, the DB mode
+		/// and the stored connection. A fnBefore, so Run puts them back.
+		/// </summary>
+		public static void NoDatabase ()
+			{
+			using (RegistryKey rk = Registry.LocalMachine.CreateSubKey (Utils.scSuitKey))
+				foreach (string s in new[] { "db7983", "db7980", "db7970", "bSingleDB", "sSqlConn" })
+					rk.DeleteValue (s, false);
+			}
+
 		private static void CloseDialogs ()
 			{
 			foreach (Form f in Application.OpenForms.Cast<Form> ().ToArray ())
