@@ -19,6 +19,6 @@ with_display() {
 	Xvfb :$n -screen 0 1280x1024x24 >/dev/null 2>&1 & xvfb=$!
 	while [ ! -e /tmp/.X11-unix/X$n ]; do sleep 0.2; done
 	DISPLAY=:$n "$@" || rc=$?
-	kill $xvfb
+	kill $xvfb; wait $xvfb 2>/dev/null || true
 	return $rc
 }
