@@ -86,7 +86,7 @@ namespace WELLERIX.AppSuite
 									string.Format (":  [{0}]  {1}  DBO={2}  bkup={3}{4}{5}",
 													sDbName, tiRcvr, Program.oConnStr.sUser,
 													Program.iAction != Action.Inst && DoBkBfor ? Resources.CompSql_Prior : null,
-													Program.iAction != Action.Upgr && DoBkBfor &&   DoBkAftr ? ", "
+													Program.iAction == Action.Upgr && DoBkBfor &&   DoBkAftr ? ", "
 												  : Program.iAction == Action.Upgr && ! DoBkBfor && ! DoBkAftr ? "none"
 																														: null,
 													Program.iAction != Action.Remv         &&   DoBkAftr ? Resources.CompSql_After : null

@@ -96,8 +96,8 @@ namespace WELLERIX.AppSuite
 			"\t(select\trequest_session_id,\tmax(resource_database_id)\tas\tdatabase_id\r\n" +
 			"\t\tfrom\tsys.dm_tran_locks\r\n" +
 			"\t\tgroup\tby\trequest_session_id)\tt\ton\ts.session_id = t.request_session_id\r\n" +
-			"left join\tsys.dm_os_waiting_tasks wt\ton\ts.session_id = wt.session_id\r\n" +
-			"left join\tsys.dm_os_tasks ot\t\t\ton\ts.session_id = ot.session_id\r\n" +
+			"left join\t(select session_id, max(wait_type) as wait_type from sys.dm_os_waiting_tasks group by session_id) wt\ton\ts.session_id = wt.session_id\r\n" +
+			"left join\t(select session_id, max(task_state) as task_state from sys.dm_os_tasks group by session_id) ot\ton\ts.session_id = ot.session_id\r\n" +
 			"left join\r\n" +
 			"\t(select\tot.session_id\r\n" +
 			"\t\t,\tmax(oth.usermode_time)\t\t\tas\tcpuUser\r\n" +

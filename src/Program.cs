@@ -222,7 +222,7 @@ namespace WELLERIX.AppSuite
 
 						try {
 
-						oIis = rkCom.GetValue( "Metabase" );
+						oIis = rkCom?.GetValue( "Metabase" );
 						// Without the MetaBase component IIS is shown as a warning, just as it is
 						// when the major version is below icIisMin.
 						if ( oIis != null && (int) oIis == 1 )
@@ -230,7 +230,7 @@ namespace WELLERIX.AppSuite
 						else
 							 sIisSetup += " no MetaBase";
 
-						oIis = rkCom.GetValue( "WindowsAuthentication" );
+						oIis = rkCom?.GetValue( "WindowsAuthentication" );
 						if ( oIis != null && (int) oIis == 1 )
 							 IsIisWinA = true;
 
@@ -1097,15 +1097,19 @@ namespace WELLERIX.AppSuite
 					// Bytes[0] = byteCount
 					string s = Encoding.ASCII.GetString( oComm.baData, 1, oComm.baData[0] );
 					s = s.Replace( "\r\n", sCrLfTable );
-					sbBuffer.Append( s );
-
-					// A message may span several receives; text accumulates in sbBuffer until a
-					// chunk ends with "##", then the two marker characters are dropped and the
-					// whole message is logged once.
-					if ( s.EndsWith( "##" ) )
+					// Receive callbacks of several clients may run at once; they share sbBuffer.
+					lock ( sbBuffer )
 					{
-						Audit.Inf( Audit.En.Info, "\t\t{0}", sbBuffer.Remove(sbBuffer.Length - 2, 2) );
-						sbBuffer.Clear();
+						sbBuffer.Append( s );
+
+						// A message may span several receives; text accumulates in sbBuffer until a
+						// chunk ends with "##", then the two marker characters are dropped and the
+						// whole message is logged once.
+						if ( s.EndsWith( "##" ) )
+						{
+							Audit.Inf( Audit.En.Info, "\t\t{0}", sbBuffer.Remove(sbBuffer.Length - 2, 2) );
+							sbBuffer.Clear();
+						}
 					}
 				}
 				catch( Exception x )
@@ -1667,6 +1671,7 @@ namespace WELLERIX.AppSuite
 			// The wait uses the service timeout in seconds; the process is not killed if it runs
 			// longer.
 			pr.WaitForExit( iSvcWait * 1000 );
+			pr.Dispose();
 		}
 
 #endregion
@@ -1709,7 +1714,9 @@ namespace WELLERIX.AppSuite
 			if ( hRecd != 0 )
 				 iResult = MSI.MsiCloseHandle( hRecd );
 			if ( hWina != 0 )
-				 iResult = MSI.MsiViewClose( hWina );
+				 MSI.MsiViewClose( hWina );
+			if ( hWina != 0 )
+				 iResult = MSI.MsiCloseHandle( hWina );
 			if ( hDb != 0 )
 				 iResult = MSI.MsiCloseHandle( hDb );
 
@@ -1895,17 +1902,17 @@ select	getdate(), serverproperty('ProductVersion') [sVer], serverproperty('Produ
 					oRStd.Close();
 
 					iCol = 0;
-					// Literal placeholder {1} is quoted with doubled single quotes and identifier
-					// {0} with doubled closing brackets, so a database name with quotes or
-					// brackets cannot break the script.
+					// Literal placeholder {1} is quoted with doubled single quotes, identifier
+					// {0} with doubled closing brackets and {2}, an identifier inside a literal,
+					// with both, so a database name with quotes or brackets cannot break the script.
 					oCmd.CommandText = string.Format(
 	@"if exists( select 1 from master.sys.databases where [name]='{1}' )
-if exists	(select 1 from sys.columns where object_id=OBJECT_ID('dbo.tb_Version') and name='idVersion' and user_type_id=59)
+if exists	(select 1 from [{0}].sys.columns where object_id=OBJECT_ID('[{2}].dbo.tb_Version') and name='idVersion' and user_type_id=59)
 	select	top 1	siBuild, dtInstall, cast(idVersion * 100 as smallint)
 		from	[{0}].dbo.tb_Version	order	by	idVersion desc
 else
 	select	top 1	siBuild, dtInstall, case when idVersion < 500 then cast(idVersion * 100 as smallint) else idVersion end
-		from	[{0}].dbo.tb_Version	order	by	siBuild desc", sDbId, sDbLit );
+		from	[{0}].dbo.tb_Version	order	by	siBuild desc", sDbId, sDbLit, sDbId.Replace( "'", "''" ) );
 
 					oRStd = Utils.SqlCmdExecReader( oCmd, CommandBehavior.CloseConnection | CommandBehavior.SingleRow );
 

@@ -99,7 +99,7 @@ select	getdate(), serverproperty('ProductVersion') [sVer], serverproperty('Produ
 		@a [iAuth], @p [sPath], @r [sRoot], @d [sData], @l [sLog], @bCommit [sBkup]",
 		scSqlDbExist = "select [recovery_model], [create_date] from master.sys.databases where [name]='{0}'",
 		scSqlDbVers = @"if exists( select 1 from master.sys.databases where [name]='{0}' )
-if exists	(select 1 from sys.columns where object_id=OBJECT_ID('dbo.tb_Version') and name='idVersion' and user_type_id=59)
+if exists	(select 1 from {0}.sys.columns where object_id=OBJECT_ID('{0}.dbo.tb_Version') and name='idVersion' and user_type_id=59)
 	select	top 1	siBuild, dtInstall, cast(idVersion * 100 as smallint)
 		from	{0}.dbo.tb_Version	order	by	idVersion desc
 else
@@ -130,8 +130,8 @@ left join
 	(select	request_session_id,	max(resource_database_id)	as	database_id
 		from	sys.dm_tran_locks
 		group	by	request_session_id)	t	on	s.session_id = t.request_session_id
-left join	sys.dm_os_waiting_tasks wt	on	s.session_id = wt.session_id
-left join	sys.dm_os_tasks ot			on	s.session_id = ot.session_id
+left join	(select session_id, max(wait_type) as wait_type from sys.dm_os_waiting_tasks group by session_id) wt	on	s.session_id = wt.session_id
+left join	(select session_id, max(task_state) as task_state from sys.dm_os_tasks group by session_id) ot	on	s.session_id = ot.session_id
 left join
 	(select	ot.session_id
 		,	max(oth.usermode_time)			as	cpuUser

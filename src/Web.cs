@@ -198,10 +198,10 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main;
                         try {
                             Directory.Delete( sPath, true ) ;
                         } catch ( IOException iox ) {
-                            // Compares the exception text, so the one retry after two seconds only
-                            // happens on systems whose message reads exactly this way; other IO
-                            // errors are rethrown.
-                            if ( iox.Message == @"The directory is not empty" ) {
+                            // Compares the start of the exception text, so the one retry after two
+                            // seconds only happens on systems whose message reads this way; other
+                            // IO errors are rethrown.
+                            if ( iox.Message.StartsWith( @"The directory is not empty" ) ) {
                                 Thread.Sleep( 2000 ) ;
                                 Directory.Delete( sPath, true ) ;
                             } else {

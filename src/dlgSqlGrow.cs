@@ -72,7 +72,8 @@ namespace WELLERIX.AppSuite
 		/// controls.
 		/// </summary>
 		public void oTimer_Elapsed( object state )
-		{	this.Invoke( fnInit );
+		{	oTimer.Dispose( );
+			this.Invoke( fnInit );
 		  }
 		/// <summary>
 		/// Each radio is checked in turn before bMbyte is applied, and the handler is called

@@ -114,6 +114,7 @@ namespace WELLERIX.AppSuite
             e.Cancel = false;
             Program.oSqlConn.InfoMessage -= oSqlConn_InfoMessage;
             Utils.SaveWndPos (this);
+            oTimer?.Dispose ();
         } // frmSetup_FormClosing
 
         // ---------------------------------------------------------------------
@@ -201,8 +202,9 @@ namespace WELLERIX.AppSuite
         {
             dtProgr = DateTime.Now;
             fnTick = ElapsedTick;
-            // A new timer replaces the one-shot startup timer and fires every second. fnTick is
-            // switched to ElapsedTick before the timer starts.
+            // A new timer replaces the one-shot startup timer, which is disposed, and fires every
+            // second. fnTick is switched to ElapsedTick before the timer starts.
+            oTimer.Dispose ();
             oTimer = new System.Threading.Timer (oTimer_Tick, null, 1000, 1000);   // update once per second
             lblElapsed.Visible = (lblTimer.Visible = true);
             ElapsedTick ();
@@ -222,9 +224,10 @@ namespace WELLERIX.AppSuite
         private void oTimer_Tick (Object state)
         {
             // The callback runs on a thread-pool thread. Invoke marshals the work onto the UI
-            // thread and waits for it.
-            if (fnTick != null)
-                Invoke (fnTick);
+            // thread and waits for it; fnTick is read once, as the UI thread may clear it.
+            fTick fn = fnTick;
+            if (fn != null && !IsDisposed)
+                Invoke (fn);
         } // oTimer_Tick
 
         // ---------------------------------------------------------------------
@@ -452,6 +455,7 @@ namespace WELLERIX.AppSuite
                 }
                 catch (Exception ex)
                 {
+                    ElapsedEnd ();
                     wpPrgr.SetPrgrIcon (iIco0 = iIco1 = EnIcon.icoSttStop);
                     Program.LogEx (ex, Audit.EnLvl.Fault);
                 }
@@ -1694,7 +1698,7 @@ namespace WELLERIX.AppSuite
                     // iRows is -1 when no hint line was found (IndexOf failed), 0 or more after a
                     // row count, or the factor/seconds parse leftovers. A batch without a hint is
                     // traced only when it took longer than dMinT minutes.
-                    if (iRows == 0 && dMinT < tsCmd.TotalMinutes)
+                    if (iRows < 0 && dMinT < tsCmd.TotalMinutes)
                         Audit.Trc (Audit.En.OpGen, "cmd\t#{0} of {1}:{2}", iX + 1, saCmd.Length, sText);
 
                     if (iRows >= 0 || dMinT < tsCmd.TotalMinutes)

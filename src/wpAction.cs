@@ -150,13 +150,8 @@ namespace WELLERIX.AppSuite {
                return;
             }
          }
-         // Without an upgradable Cctv module, this also turns off the service and express controls
-         // that were just enabled, even while Upgrade is checked.
-         lbSvcDflt.Enabled
-            = chSvcAuto.Enabled
-               = chSvcStrt.Enabled
-                  = chUxpress.Enabled
-                     = chRst7984.Checked = false;
+         // Without an upgradable Cctv module, only the restart flag is cleared.
+         chRst7984.Checked = false;
       }
       /****************************************************************************/
       private void radRemove_CheckedChanged( object sender, EventArgs e ) {
@@ -377,7 +372,7 @@ namespace WELLERIX.AppSuite {
                for ( int iComp = 0; iComp < Program.lsModule.Count; iComp++ ) {
                   oComp = Program.lsModule[iComp];
                   if ( oComp.idModule == Module.Srv_Sql
-                  ||   oComp.idModule == Module.WiF_Pgsq
+                  ||   oComp.idModule == Module.WiF_Sql
                   ||   oComp.idModule == Module.Cus_Sql
                   ||   oComp.idModule == Module.Sav_Sql
                      )

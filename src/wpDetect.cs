@@ -388,6 +388,7 @@ namespace WELLERIX.AppSuite
                 rkUn = rkHKLM.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
                 if( rkUn != null ) {
                     foreach( string sKey in rkUn.GetSubKeyNames() ) {
+                        Utils.RegKeyClose( rkUnk );
                         rkUnk = rkUn.OpenSubKey(sKey);
                         foreach ( CompMsi oMsi in Program.lsModule ) {
                             // Uninstall subkeys are matched to components by product code, ignoring

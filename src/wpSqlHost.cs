@@ -92,7 +92,8 @@ namespace WELLERIX.AppSuite {
 
 		void oTimer_Elapsed(object state) {
 			oTimer.Dispose();
-			cbSqlSrvr.DroppedDown = true;
+			// The timer fires on a thread-pool thread; the list drops open on the UI thread.
+			cbSqlSrvr.BeginInvoke((MethodInvoker)(() => cbSqlSrvr.DroppedDown = true));
 		}
 
 		private void btSqlSrvr_Click(

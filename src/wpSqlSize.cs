@@ -179,9 +179,9 @@ namespace WELLERIX.AppSuite
           ulPage += Bytes(ulLongs * ulGWage << 4, 0x37);        //  55\r  ClotuhoPages
 
         ulSize = ulPage;
-        // The shift by 24 takes the byte count in 16 MiB steps before rounding up to a power of
-        // two. Anything under 16 MiB gives 0, which BinaryRoundUp then receives.
-        oSql.iSizeDat = (int)Utils.BinaryRoundUp(ulPage >> 24);    // MiB size, MSSQL wants power of 2 multiples  
+        // The shift by 20 takes the byte count in MiB before rounding up to a power of two.
+        // Anything under 1 MiB gives 0, which BinaryRoundUp then receives.
+        oSql.iSizeDat = (int)Utils.BinaryRoundUp(ulPage >> 20);    // MiB size, MSSQL wants power of 2 multiples  
         // Log size and both growth steps come from iSizeDat, so they must follow its assignment.
         oSql.iSizeLog = oSql.iSizeDat / 8;                         // log is 1/8 the data size
         oSql.iGrowDat = oSql.iSizeDat / 8;                         // Grow is 1/8 the initial size

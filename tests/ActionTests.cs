@@ -40,6 +40,10 @@ namespace Setup.Tests
 			Wizard.Run (new string[0], f =>
 				{
 				wpAction wp = Wizard.NextTo<wpAction> (f);
+				// Upgrade without an upgradable Cctv module keeps its service and express options.
+				Wizard.Field<RadioButton> (wp, "radUpgrad").Checked = true;
+				Assert.True (Wizard.Field<CheckBox> (wp, "chSvcAuto").Enabled && Wizard.Field<CheckBox> (wp, "chUxpress").Enabled);
+				Assert.False (Wizard.Field<CheckBox> (wp, "chRst7984").Checked);
 				Wizard.Field<RadioButton> (wp, "radInstal").Checked = true;
 				TextBox txHost = Wizard.Field<TextBox> (wp, "txTcpHost"), txLog = Wizard.Field<TextBox> (wp, "txLogPath");
 				foreach (System.Action fnBad in new System.Action[] {

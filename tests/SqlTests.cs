@@ -118,7 +118,13 @@ namespace Setup.Tests
 				{
 				wpSqlHost p = To<wpSqlHost> (f, "radInstal");
 				ComboBox cb = Wizard.Field<ComboBox> (p, "cbSqlSrvr");
+				// The refreshed list drops open on the UI thread.
+				int iThread = 0;
+				cb.DropDown += (s, e) => iThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
 				Wizard.Click (p, "btSqlSrvr");
+				Wizard.WaitFor (() => cb.DroppedDown, 5000);
+				Assert.Equal (System.Threading.Thread.CurrentThread.ManagedThreadId, iThread);
+				cb.DroppedDown = false;
 				Assert.Contains (Environment.MachineName, cb.Items.Cast<string> (), StringComparer.OrdinalIgnoreCase);
 
 				cb.Text = "";
@@ -173,11 +179,11 @@ namespace Setup.Tests
 					Assert.Equal (ConnStr.EnRM.SIMPLE, o.tiRcvr);
 					Wizard.Field<RadioButton> (z, "rbProd").Checked = true;
 					Assert.Equal (ConnStr.EnRM.FULL, o.tiRcvr);
-					Assert.Equal (Utils.BinaryRoundUp ((uint) o.iSizeDat), (uint) o.iSizeDat);
+					Assert.Equal (Utils.BinaryRoundUp (Wizard.Field<ulong> (z, "ulSize") >> 20), (ulong) o.iSizeDat);
 					Assert.Equal (o.iSizeDat / 8, o.iSizeLog);
 					Assert.Equal (Math.Min (256, o.iSizeDat / 8), o.iGrowDat);
 					Assert.Equal (Math.Min (128, o.iSizeLog / 8), o.iGrowLog);
-					Assert.Contains ("FULL\tData: " + o.iSizeDat, Wizard.Field<TextBox> (z, "txParams").Text);
+					Assert.Contains ("FULL\tData: " + o.iSizeDat.ToString ("N0"), Wizard.Field<TextBox> (z, "txParams").Text);
 
 					wpSqlData d = Wizard.NextTo<wpSqlData> (f);
 					TextBox tx = Wizard.Field<TextBox> (d, "txDbName");

@@ -29,6 +29,19 @@ namespace Setup.Tests
 				Assert.Contains (asText, s => s.Contains (" / "));
 				});
 			Assert.Equal (0, iRet);
+
+			// IIS without its Components key starts too, its MetaBase reported missing.
+			RegistrySnapshot oIis = new RegistrySnapshot (@"SOFTWARE\Microsoft\InetStp");
+			try
+				{
+				iRet = Wizard.Run (new string[0], f =>
+					{
+					Wizard.Click (f, "btNext");
+					Assert.Contains ("IIS 10.0 no MetaBase", Wizard.Items (Wizard.Page (f)));
+					}, () => Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree (@"SOFTWARE\Microsoft\InetStp\Components"));
+				Assert.Equal (0, iRet);
+				}
+			finally { oIis.Restore (); }
 			}
 
 		[Fact]
