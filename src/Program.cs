@@ -1714,9 +1714,10 @@ namespace WELLERIX.AppSuite
 			if ( hRecd != 0 )
 				 iResult = MSI.MsiCloseHandle( hRecd );
 			if ( hWina != 0 )
+			{
 				 MSI.MsiViewClose( hWina );
-			if ( hWina != 0 )
 				 iResult = MSI.MsiCloseHandle( hWina );
+			}
 			if ( hDb != 0 )
 				 iResult = MSI.MsiCloseHandle( hDb );
 
