@@ -51,16 +51,16 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main              ;
             if ( ! dr.IsDBNull(++ii) ) sDesc   = dr.GetString( ii ) ;
             if ( ! dr.IsDBNull(++ii) ) bLicense= dr.GetBoolean( ii ) ;
             if ( ! dr.IsDBNull(++ii) ) tiModType   = (ModType)dr.GetByte( ii ) ;
-            if ( (short)6284 <= siBuild ) {
+            if ( 6284 <= siBuild ) {
             if ( ! dr.IsDBNull(++ii) ) tiLvl   = dr.GetByte( ii ) ;
             }
             if ( ! dr.IsDBNull(++ii) ) sIpAddr = dr.GetString( ii ) ;
             if ( ! dr.IsDBNull(++ii) ) sHost   = dr.GetString( ii ) ;
-            if ( (short)9008 <= siBuild ) {
+            if ( 9008 <= siBuild ) {
             if ( ! dr.IsDBNull(++ii) ) sPath   = dr.GetString( ii ) ;
             }
             if ( ! dr.IsDBNull(++ii) ) sVersion   = dr.GetString( ii ) ;
-            if ( (short)7027 <= siBuild ) {
+            if ( 7027 <= siBuild ) {
             if ( ! dr.IsDBNull(++ii) ) iPID = dr.GetInt32( ii ) ;
             }
             if ( ! dr.IsDBNull(++ii) ) dtStarted = dr.GetDateTime( ii ) ;
@@ -77,7 +77,7 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main              ;
         private static          uint    uiHash  ;
         static public List<DbApp> GetAll( CompSql oSql, bool bInstalledOnly ) {
             StringBuilder       sb  = new StringBuilder( ) ;
-            List<DbApp>         laa = new List<DbApp>( )   ;
+            List<DbApp>         lsApps = new List<DbApp>( )   ;
             sb.AppendFormat(    "REGISTERED in [{0}] v.{1}"
                           + "\r\n\tType__\tModule___\tVersion_________\tLast Activity_______\tStarted_____________\tPID__\tHost____________\tIP____"
                           + "\r\n"
@@ -103,23 +103,23 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main              ;
                     using ( SqlDataReader dr  = cmd.ExecuteReader(  CommandBehavior.SingleResult
                                                                   | CommandBehavior.CloseConnection )) {
                         while ( dr.Read(  ) ) {
-                         DbApp ux = new DbApp( dr, oSql.siBldDet ) ;
-                         // Only module types above 1 are listed and returned; lower types are
+                         DbApp oApp = new DbApp( dr, oSql.siBldDet ) ;
+                         // Only module types above Database are listed and returned; lower types are
                          // dropped.
-                         if ( (ModType)1 < ux.tiModType ) {
+                         if ( ModType.Database < oApp.tiModType ) {
                             // Start time is taken from the live process only for daemons
                             // registered to this machine whose service of the same name is
                             // running.
-                            if ( ux.tiModType == ModType.WinSvc 
-                              && string.Compare( ux.sHost, Utils.sMachine, true ) == 0 ) {
+                            if ( oApp.tiModType == ModType.WinSvc 
+                              && string.Compare( oApp.sHost, Utils.sMachine, true ) == 0 ) {
                                 foreach ( ServiceController sc in scs ) {
-                                    if ( string.Compare( sc.ServiceName, ux.sModule, true ) == 0 ) {
+                                    if ( string.Compare( sc.ServiceName, oApp.sModule, true ) == 0 ) {
                                         if ( sc.Status == ServiceControllerStatus.Running ) {
                                             // Takes the first process whose name equals the module
                                             // name; an empty result throws, which the outer catch
                                             // logs, ending the listing.
-                                            using ( Process p = Process.GetProcessesByName( ux.sModule )[0] ) {
-                                                ux.dtStarted = p.StartTime; 
+                                            using ( Process p = Process.GetProcessesByName( oApp.sModule )[0] ) {
+                                                oApp.dtStarted = p.StartTime; 
                                             }
                                         }
                                         break;
@@ -129,9 +129,9 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main              ;
                             sb.AppendFormat( "\t" + "{0}" + "\t[" + "{1}" + "]\t" + "{2,-16}" + "\t" + "{3,-20}" 
                                                                                        + "\t" + "{4,-20}" + "\t" + "{5,-5}" 
                                                                                        + "\t" + "{6,-16}" + "\t" + "{7}" + "\r\n"
-                                         , ux.tiModType, ux.idModule, ux.sVersion, ux.LastAct, ux.Started, ux.PID
-                                         , ux.sHost, ux.sIpAddr                                   ) ;
-                            laa.Add( ux ) ;
+                                         , oApp.tiModType, oApp.idModule, oApp.sVersion, oApp.LastAct, oApp.Started, oApp.PID
+                                         , oApp.sHost, oApp.sIpAddr                                   ) ;
+                            lsApps.Add( oApp ) ;
                         }
                         } // while ( dr.Read()
                     } // using ( SqlDataReader dr  = cmd.ExecuteReader
@@ -149,7 +149,7 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main              ;
                 Audit.Trc( Audit.En.PROTOCOL, sMsg ) ;
                 uiHash = ui ;
             }
-            return laa ;
+            return lsApps ;
         } // GetAll( CompSql oSql, bool bInstalledOnly )
         static public List<DbApp> GetInst( CompSql oSql ) {
             // GetInst passes true for bInstalledOnly, but GetAll always sends bInstall = true to

@@ -78,7 +78,7 @@ namespace WELLERIX.AppSuite
 		/// request nor from a held lock. Column order must match the reads in the DbSess
 		/// constructor.
 		/// </summary>
-		const string	sqTest =
+		const string	scSqlSessions =
 			"with tbDbConn as\r\n" +
 			"(select\ts.session_id\t\t\t\t\t\t\t\t\t\t\t\t\t\t\tas\tSPID\r\n" +
 			"\t,\tcoalesce( s.program_name, '' )\t\t\t\t\t\t\t\t\t\t\tas\tsAppName\r\n" +
@@ -123,7 +123,7 @@ namespace WELLERIX.AppSuite
 		static uint uiHash = 0;
 
 		/// <summary>
-		/// Reads columns by position 0 to 10 in the order of the final select of sqTest; adding or
+		/// Reads columns by position 0 to 10 in the order of the final select of scSqlSessions; adding or
 		/// moving a column there shifts every read below. NULL columns keep their defaults.
 		/// </summary>
 		public DbSess (SqlDataReader dr)
@@ -193,7 +193,7 @@ namespace WELLERIX.AppSuite
 
 			try	{
 				using (SqlConnection oConn = new SqlConnection (Program.oConnStr.sConn))
-				using (SqlCommand oCmd = new SqlCommand (sqTest, oConn))
+				using (SqlCommand oCmd = new SqlCommand (scSqlSessions, oConn))
 					{
 					// A null name is sent as an empty string, since AddWithValue with null leaves
 					// the parameter without a value.

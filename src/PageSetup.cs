@@ -153,7 +153,7 @@ namespace WELLERIX.AppSuite
 			CompMsi oMsi;
 			CompSql oSql;
 			bool bExpress;
-			string sDb;
+			string sEdition;
 			int iItem;
 
 			// When a database server is used, three rows come first: server and version, edition,
@@ -164,12 +164,12 @@ namespace WELLERIX.AppSuite
 				oItem.Font    = Utils.fntTahBld;
 				lvwItem.Items.Add(oItem);
 				//
-				sDb = Program.sSqlEdt;
-				bExpress = ConnStr.IsExpress(sDb);
+				sEdition = Program.sSqlEdt;
+				bExpress = ConnStr.IsExpress(sEdition);
 				// An Express edition is flagged because it has no scheduled backups, and is
 				// coloured as a failure.
-				if (bExpress) sDb += "  NO SCHEDULED BACKUPS";
-				oItem = new ListViewItem(new string[] {sDb, null, CompSql.scEdition});
+				if (bExpress) sEdition += "  NO SCHEDULED BACKUPS";
+				oItem = new ListViewItem(new string[] {sEdition, null, CompSql.scEdition});
 				oItem.ForeColor = bExpress ? Program.kfItemNay : Program.kfItemAye;
 				lvwItem.Items.Add(oItem);
 				//

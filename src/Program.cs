@@ -180,7 +180,7 @@ namespace WELLERIX.AppSuite
 					, Application.ProductName
 					, Application.ProductVersion ) );
 
-					return -1;
+					return (int) RetCode.AdmnAccess;
 				}
 
 				try
@@ -264,9 +264,9 @@ namespace WELLERIX.AppSuite
 							object val = rkInst.GetValue( sToken );
 
 							// \Microsoft SQL Server\<VER>\Setup :: PatchLevel
-							string sForPath = string.Format( @"SOFTWARE\Microsoft\Microsoft SQL Server\{0}\Setup", val );
+							string sSetupKey = string.Format( @"SOFTWARE\Microsoft\Microsoft SQL Server\{0}\Setup", val );
 
-							RegistryKey rkProd = rkSql.OpenSubKey( sForPath );
+							RegistryKey rkProd = rkSql.OpenSubKey( sSetupKey );
 
 							try {
 
@@ -274,20 +274,20 @@ namespace WELLERIX.AppSuite
 							{
 								val = rkProd.GetValue( "ProductCode" );
 
-								string sForUniq = string.Format( @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0}", val );
+								string sUninstKey = string.Format( @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0}", val );
 
-								RegistryKey rkUiid = rkSql.OpenSubKey( sForUniq );
+								RegistryKey rkUninst = rkSql.OpenSubKey( sUninstKey );
 
 								try {
 
-								if ( rkUiid != null )
+								if ( rkUninst != null )
 								{
 									// 0 Product
 									// 1 ver
 									// 2 instance
 									// 3 edition type
 									string[] asVal = {
-										" Microsoft " + rkUiid.GetValue("DisplayName")
+										" Microsoft " + rkUninst.GetValue("DisplayName")
 									,	rkProd.GetValue("PatchLevel").ToString()
 									,	sToken
 									,	rkProd.GetValue("EditionType").ToString()
@@ -299,7 +299,7 @@ namespace WELLERIX.AppSuite
 								}
 
 								}
-								finally { if (rkUiid != null) rkUiid.Dispose(); }
+								finally { if (rkUninst != null) rkUninst.Dispose(); }
 							}
 
 							}
@@ -321,7 +321,7 @@ namespace WELLERIX.AppSuite
 				catch( Exception x )
 				{
 					LogEx( x, Audit.EnLvl.Fatal, Properties.Resources.ProgramErr_InitCfg, sOp );
-					return -3;
+					return (int) RetCode.RegistryOp;
 				}
 
 				// Log settings..
@@ -336,7 +336,7 @@ namespace WELLERIX.AppSuite
 			catch( Exception x )
 			{
 				LogEx( x, Audit.EnLvl.Fatal, Properties.Resources.ProgramErr_InitCfg, sOp );
-				return -2;
+				return (int) RetCode.MachineCfg;
 			}
 
 			#region { HW, Tcp / Ip, .Net, IIS, Sql, Finalize }
@@ -588,9 +588,9 @@ namespace WELLERIX.AppSuite
 						// Broadcast send-to address
 						long ipAdd = BitConverter.ToInt32( ip.GetAddressBytes(), 0 );
 						long ipMsk = BitConverter.ToInt32( a.IPv4Mask.GetAddressBytes(), 0 );
-						long bFrst = ( ipAdd | ~ipMsk ) & 0xFFFFFFFFL;
+						long ipBcst = ( ipAdd | ~ipMsk ) & 0xFFFFFFFFL;
 
-						sbExtra.AppendFormat( "{0}IPv4\t{1,-15}\t\tSubnet|{2,-15}\t\tB-cast|{3}", scTokTabOffs, ip, a.IPv4Mask, new IPAddress( bFrst ) );
+						sbExtra.AppendFormat( "{0}IPv4\t{1,-15}\t\tSubnet|{2,-15}\t\tB-cast|{3}", scTokTabOffs, ip, a.IPv4Mask, new IPAddress( ipBcst ) );
 
 						// 1st link only
 						if ( string.IsNullOrEmpty( sIPv4 ) )
@@ -731,7 +731,7 @@ namespace WELLERIX.AppSuite
 			lvi = new ListViewItem( asSDD, EnIcon.icoSysDDA );
 			LogViewItem( lvi );
 
-			foreach( DriveInfo _DriveInfo in DriveInfo.GetDrives() )
+			foreach( DriveInfo oDrive in DriveInfo.GetDrives() )
 			{
 				try
 				{
@@ -739,18 +739,18 @@ namespace WELLERIX.AppSuite
 					string sTotal = null;
 
 					sbExtra.AppendFormat( " {0} |  {1}  ",
-						_DriveInfo.DriveType == DriveType.Removable ? scTokDDA :
-							_DriveInfo.DriveType == DriveType.Fixed	? scTokDDH :
-								_DriveInfo.DriveType == DriveType.Network ? scTokDDN :
-									_DriveInfo.DriveType == DriveType.Ram ? scTokDDR :
-										_DriveInfo.DriveType == DriveType.CDRom ? scTokDDC : "??", _DriveInfo.Name );
+						oDrive.DriveType == DriveType.Removable ? scTokDDA :
+							oDrive.DriveType == DriveType.Fixed	? scTokDDH :
+								oDrive.DriveType == DriveType.Network ? scTokDDN :
+									oDrive.DriveType == DriveType.Ram ? scTokDDR :
+										oDrive.DriveType == DriveType.CDRom ? scTokDDC : "??", oDrive.Name );
 
-					if ( _DriveInfo.IsReady )
+					if ( oDrive.IsReady )
 					{
-						sbExtra.AppendFormat( "[{0}]  '{1}'", _DriveInfo.DriveFormat, _DriveInfo.VolumeLabel );
+						sbExtra.AppendFormat( "[{0}]  '{1}'", oDrive.DriveFormat, oDrive.VolumeLabel );
 
-						sTotal = FmtSizeInMB( (ulong) _DriveInfo.TotalSize );
-						sFree = FmtSizeInMB( (ulong) _DriveInfo.TotalFreeSpace );
+						sTotal = FmtSizeInMB( (ulong) oDrive.TotalSize );
+						sFree = FmtSizeInMB( (ulong) oDrive.TotalFreeSpace );
 					}
 					else
 						sbExtra.AppendFormat( "[not ready]" );
@@ -761,22 +761,22 @@ namespace WELLERIX.AppSuite
 					lvi.IndentCount = 1;
 
 					lvi.ImageIndex =
-						_DriveInfo.DriveType == DriveType.Removable ? EnIcon.icoSysDDF :
-							_DriveInfo.DriveType == DriveType.Fixed	? EnIcon.icoSysDDH :
-								_DriveInfo.DriveType == DriveType.Network ? EnIcon.icoSysDDN :
-									_DriveInfo.DriveType == DriveType.Ram ? EnIcon.icoSysDDR :
-										_DriveInfo.DriveType == DriveType.CDRom ? EnIcon.icoSysDDC : EnIcon.icoSysDDU;
+						oDrive.DriveType == DriveType.Removable ? EnIcon.icoSysDDF :
+							oDrive.DriveType == DriveType.Fixed	? EnIcon.icoSysDDH :
+								oDrive.DriveType == DriveType.Network ? EnIcon.icoSysDDN :
+									oDrive.DriveType == DriveType.Ram ? EnIcon.icoSysDDR :
+										oDrive.DriveType == DriveType.CDRom ? EnIcon.icoSysDDC : EnIcon.icoSysDDU;
 
 					// Drives that are not ready, or report zero size or zero free space, are
 					// greyed out.
-					if ( !_DriveInfo.IsReady || _DriveInfo.TotalSize == 0 || _DriveInfo.TotalFreeSpace == 0 )
+					if ( !oDrive.IsReady || oDrive.TotalSize == 0 || oDrive.TotalFreeSpace == 0 )
 						 lvi.ForeColor = kfItemDis;
 
 					LogViewItem( lvi, bExp:true );
 				}
 				catch( Exception x )
 				{
-					LogEx( x, Audit.EnLvl.Warning, Properties.Resources.ProgramErr_Hdds, _DriveInfo.Name, _DriveInfo.DriveType );
+					LogEx( x, Audit.EnLvl.Warning, Properties.Resources.ProgramErr_Hdds, oDrive.Name, oDrive.DriveType );
 				}
 
 				sbExtra.Clear();
@@ -787,7 +787,7 @@ namespace WELLERIX.AppSuite
 			catch( Exception x )
 			{
 				LogEx( x, Audit.EnLvl.Fatal, Properties.Resources.ProgramErr_InitCfg, sOp );
-				return -2;
+				return (int) RetCode.MachineCfg;
 			}
 
 			Trace.Flush();
@@ -800,7 +800,7 @@ namespace WELLERIX.AppSuite
 			Trace.Flush();
 
 			if ( !bSettings )
-				return -4;
+				return (int) RetCode.ConfigFile;
 
 			oSqlConn = new SqlConnection();
 			oSqlCmd = new SqlCommand( null, oSqlConn );
@@ -809,23 +809,23 @@ namespace WELLERIX.AppSuite
 
 			Application.Run( oFrmMain );
 
-			// Exit codes: No means the window was closed (-6), Abort gives -10, anything else
-			// gives 0.
-			if ( oFrmMain.DialogResult != DialogResult.No ) // window closed?
+			// Exit codes: No means the components failed to load (-6), Abort gives -10, anything
+			// else gives 0.
+			if ( oFrmMain.DialogResult != DialogResult.No ) // components loaded?
 			{
 				if ( oFrmMain.DialogResult != DialogResult.Abort ) // exitcode
-					return 0;
+					return (int) RetCode.RetSuccess;
 
-				return -10;
+				return (int) RetCode.InstallErr;
 			}
 
-			return -6;
+			return (int) RetCode.Component;
 		}
 
 		/// <summary>
 		/// The transaction and command are disposed before the connection they use.
 		/// </summary>
-		static void OnAppExit( object _obj, EventArgs _e )
+		static void OnAppExit( object sender, EventArgs e )
 		{
 			if ( oSqlTran != null )
 			{
@@ -909,15 +909,15 @@ namespace WELLERIX.AppSuite
 			return iRet;
 		}
 
-		public static void OpenUrl( string sUrlValue )
+		public static void OpenUrl( string sUrlKey )
 		{
 			try
 			{
 				// Outside Windows an address opens through the desktop's xdg-open.
 				if( Environment.OSVersion.Platform == PlatformID.Unix )
-					Process.Start( "xdg-open", '"' + GetConfigValue( sUrlValue ) + '"' );
+					Process.Start( "xdg-open", '"' + GetConfigValue( sUrlKey ) + '"' );
 				else
-					Process.Start( GetConfigValue( sUrlValue ) );
+					Process.Start( GetConfigValue( sUrlKey ) );
 			}
 			catch( Exception x )
 			{
@@ -1399,10 +1399,10 @@ namespace WELLERIX.AppSuite
 						if ( !string.IsNullOrEmpty( sVal = (string) rkOs.GetValue("sLogPath") ) )
 							 rkApp.SetValue( "sLogPath", sVal, RegistryValueKind.String );
 
-						object osVersion = rkOs.GetValue( "iLogDays" );
+						object oLogDays = rkOs.GetValue( "iLogDays" );
 
-						if ( osVersion != null )
-							 rkApp.SetValue( "iLogDays", (int) osVersion, RegistryValueKind.DWord );
+						if ( oLogDays != null )
+							 rkApp.SetValue( "iLogDays", (int) oLogDays, RegistryValueKind.DWord );
 					}
 
 					// The legacy key is removed once its values are copied, so the migration runs
@@ -1445,9 +1445,9 @@ namespace WELLERIX.AppSuite
 					if ( !string.IsNullOrEmpty( sVal = (string) rkOs.GetValue("sWebHost") ) )
 						 rkOs.SetValue( "sWfcHost", sVal, RegistryValueKind.String );
 
-					object osVal = rkOs.GetValue( "iWebPort" );
-					if ( osVal != null )
-						 rkOs.SetValue( "iWfcPort", (int) osVal, RegistryValueKind.DWord );
+					object oWebPort = rkOs.GetValue( "iWebPort" );
+					if ( oWebPort != null )
+						 rkOs.SetValue( "iWfcPort", (int) oWebPort, RegistryValueKind.DWord );
 
 					rkOs.DeleteValue( "sWebHost", false );	// no x throw
 					rkOs.DeleteValue( "iWebPort", false );	// no x throw
@@ -1539,7 +1539,7 @@ namespace WELLERIX.AppSuite
 
 		public static int CompareVersions( string sSource, string sTarget )
 		{
-			int iRet = 0;
+			int i = 0;
 			string[] asSrc, asTgt;
 
 			try
@@ -1549,13 +1549,13 @@ namespace WELLERIX.AppSuite
 
 				// Only the segments both strings share are compared, so "1.2" and "1.2.5" are
 				// equal; any parse failure also yields 0.
-				for ( ; iRet < asSrc.Length && iRet < asTgt.Length; iRet++ )
+				for ( ; i < asSrc.Length && i < asTgt.Length; i++ )
 				{
-					int chk1 = Convert.ToInt32( asSrc[iRet], CultureInfo.InvariantCulture );
-					int chk2 = Convert.ToInt32( asTgt[iRet], CultureInfo.InvariantCulture );
+					int iSrc = Convert.ToInt32( asSrc[i], CultureInfo.InvariantCulture );
+					int iTgt = Convert.ToInt32( asTgt[i], CultureInfo.InvariantCulture );
 
-					if ( chk1 < chk2 )		return -1;
-					if ( chk1 > chk2 )		return 1;
+					if ( iSrc < iTgt )		return -1;
+					if ( iSrc > iTgt )		return 1;
 				}
 			}
 			catch( Exception x )
@@ -1571,7 +1571,7 @@ namespace WELLERIX.AppSuite
 		{
 			StringBuilder sb = new StringBuilder();
 			string sDef = "db7983" + '\\';
-			string sDir;
+			string sDbName;
 			string sPath = Application.ExecutablePath;
 			bool bRet = false;
 
@@ -1601,10 +1601,10 @@ namespace WELLERIX.AppSuite
 						oSql = new CompSql( xl );
 						// A database name saved in the registry under the original name wins over
 						// the built-in one.
-						sDir = GetConfigValue( oSql.sDbOrig, bReg:true );
+						sDbName = GetConfigValue( oSql.sDbOrig, bReg:true );
 
-						if ( !string.IsNullOrEmpty( sDir ) )
-							 oSql.sDbName = sDir;
+						if ( !string.IsNullOrEmpty( sDbName ) )
+							 oSql.sDbName = sDbName;
 						else
 						if ( bSingleDB && oSql.sSource.EndsWith( sDef ) )
 							 oSql.sDbName = "db7900";
@@ -1681,21 +1681,21 @@ namespace WELLERIX.AppSuite
 		{
 			uint cchBuf = 64u;
 			StringBuilder sBuf = new StringBuilder( (int) cchBuf );
-			uint hDb=0, hWina=0, hRecd=0;
+			uint hDb=0, hView=0, hRecd=0;
 
 			iResult = MSI.MsiOpenDatabase( sPath, MSI.MsiPersistMode.MSIDBOPEN_READONLY, out hDb );
 
 			if ( iResult == 0 )
 			{
-				iResult = MSI.MsiDatabaseOpenView( hDb, string.Format( "select Value from Property where Property='{0}'" , sProp ), out hWina );
+				iResult = MSI.MsiDatabaseOpenView( hDb, string.Format( "select Value from Property where Property='{0}'" , sProp ), out hView );
 
 				if ( iResult == 0 )
 				{
-					iResult = MSI.MsiViewExecute( hWina, 0 );
+					iResult = MSI.MsiViewExecute( hView, 0 );
 
 					if ( iResult == 0 )
 					{
-						iResult = MSI.MsiViewFetch( hWina, out hRecd );
+						iResult = MSI.MsiViewFetch( hView, out hRecd );
 
 						if ( iResult == 0 )
 						{
@@ -1713,10 +1713,10 @@ namespace WELLERIX.AppSuite
 			// not the lookup result.
 			if ( hRecd != 0 )
 				 iResult = MSI.MsiCloseHandle( hRecd );
-			if ( hWina != 0 )
+			if ( hView != 0 )
 			{
-				 MSI.MsiViewClose( hWina );
-				 iResult = MSI.MsiCloseHandle( hWina );
+				 MSI.MsiViewClose( hView );
+				 iResult = MSI.MsiCloseHandle( hView );
 			}
 			if ( hDb != 0 )
 				 iResult = MSI.MsiCloseHandle( hDb );
@@ -1770,10 +1770,9 @@ select	getdate(), serverproperty('ProductVersion') [sVer], serverproperty('Produ
 						if ( oLstRd.Read() )
 						{
 							// SQL
-							DateTime dt = DateTime.Now;
 							// Offset is local time minus server time, which also absorbs the
 							// query's round trip.
-							tsTzOffset = dt.Subtract( oLstRd.GetDateTime( iCol++ ) );
+							tsTzOffset = DateTime.Now.Subtract( oLstRd.GetDateTime( iCol++ ) );
 
 							sSqlVer = oLstRd.GetString( iCol++ );
 							sSqlLvl = oLstRd.GetString( iCol++ );
@@ -1873,7 +1872,7 @@ select	getdate(), serverproperty('ProductVersion') [sVer], serverproperty('Produ
 				try
 				{
 					byte bTyp;
-					int iCol, iRet;
+					int iCol, iSize;
 					string sPth;
 
 					oCn.Open();
@@ -1884,20 +1883,20 @@ select	getdate(), serverproperty('ProductVersion') [sVer], serverproperty('Produ
 					{
 						bTyp = oRStd.GetByte( iCol=0 );
 						sPth = oRStd.GetString(  iCol = iCol + 1 );
-						iRet = oRStd.GetInt32(  iCol = iCol + 1 );
+						iSize = oRStd.GetInt32(  iCol = iCol + 1 );
 
 						// Type 0 is the data file and type 1 the log file; other file types are
 						// ignored.
 						if ( bTyp == 0 )
 						{
 							oSql.sPathDat = sPth;
-							oSql.iSizeDat = iRet;
+							oSql.iSizeDat = iSize;
 						}
 						else
 						if (bTyp == 1 )
 						{
 							oSql.sPathLog = sPth;
-							oSql.iSizeLog = iRet;
+							oSql.iSizeLog = iSize;
 						}
 					}
 					oRStd.Close();
@@ -1924,7 +1923,7 @@ else
 
 						// The third column can arrive as float or smallint depending on the branch
 						// taken, so its runtime type chooses the getter.
-						oSql.siVerDet = oRStd[ iCol ].GetType() == typeof(float) ? (short)oRStd.GetFloat( iCol ) : (short)oRStd.GetInt16( iCol );
+						oSql.siVerDet = oRStd[ iCol ].GetType() == typeof(float) ? (short)oRStd.GetFloat( iCol ) : oRStd.GetInt16( iCol );
 						oSql.sVerDet = NormDbVer( oSql.siVerDet ) + '.' + oSql.siBldDet.ToString();
 					}
 					oRStd.Close();

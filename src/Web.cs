@@ -225,7 +225,6 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main;
             Application     app ;
             Site            site     ;
             int             idx      ;
-            string          sRetVal  ;
 
 
             using ( sm ) {
@@ -233,9 +232,7 @@ namespace WELLERIX.AppSuite { using WELLERIX.Main;
             for ( idx = 0 ; idx < site.Applications.Count ; idx ++ ) {
                 app = site.Applications[idx] ;
                 if ( string.Compare( app.Path, sVirtDir, true ) == 0 ) {
-                    sRetVal = app.VirtualDirectories[0].PhysicalPath ;
-                    sRetVal = Utils.EnsureProperPath( sRetVal ) ;
-                    return sRetVal ;
+                    return Utils.EnsureProperPath( app.VirtualDirectories[0].PhysicalPath ) ;
                 }
             }
             }

@@ -60,7 +60,7 @@ namespace WELLERIX.AppSuite
 		/// One-shot timer: due in 63 ms with period Timeout.Infinite, so Init runs once, shortly
 		/// after Load returns.
 		/// </summary>
-		private void dlgDbGrowth_Load(object sender, System.EventArgs e)
+		private void dlgSqlGrow_Load(object sender, System.EventArgs e)
 		{	fnInit = new fInit( Init );
 
 		   oTimer = new System.Threading.Timer( oTimer_Elapsed, null
@@ -285,7 +285,7 @@ namespace WELLERIX.AppSuite
 			this.Name = "dlgSqlGrow";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "File Autogrowth";
-			this.Load += new System.EventHandler(this.dlgDbGrowth_Load);
+			this.Load += new System.EventHandler(this.dlgSqlGrow_Load);
 			((System.ComponentModel.ISupportInitialize)(this.udPcent)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.udMbyte)).EndInit();
 			this.ResumeLayout(false);

@@ -120,7 +120,7 @@ namespace WELLERIX.AppSuite
         // ---------------------------------------------------------------------
         private void Init ()
         {
-            CompSql oSb = null;
+            CompSql oSql = null;
 
             using (new TerraNova.Utils.WaitCursor (this, false))
             try
@@ -136,9 +136,9 @@ namespace WELLERIX.AppSuite
                 foreach (var m in Program.lsModule)
                 if (m.IsSqlDb)
                 {
-                    oSb = (CompSql)m;
-                    wpaData.Add (new wpSqlData (pnlMid, oSb));
-                    wpaApps.Add (new wpSqlApps (pnlMid, oSb));
+                    oSql = (CompSql)m;
+                    wpaData.Add (new wpSqlData (pnlMid, oSql));
+                    wpaApps.Add (new wpSqlApps (pnlMid, oSql));
                 }
 
                 wpaPage.Add (new wpDetect(pnlMid));
@@ -147,8 +147,8 @@ namespace WELLERIX.AppSuite
                 wpaPage.Add (wpHost = new wpSqlHost(pnlMid));
                 // The SQL size page is added only in single-database mode with an uninstalled
                 // database. It uses the last SQL component found.
-                if (Program.bSingleDB && oSb != null && !oSb.IsInstalled)
-                    wpaPage.Add (wpSize = new wpSqlSize(pnlMid, oSb));
+                if (Program.bSingleDB && oSql != null && !oSql.IsInstalled)
+                    wpaPage.Add (wpSize = new wpSqlSize(pnlMid, oSql));
 
                 // Each database page is followed by its apps page, in the order of the component
                 // list.
@@ -623,28 +623,28 @@ namespace WELLERIX.AppSuite
                 wpPrgr.SetPrgrIdx (0);
                 wpPrgr.SetPrgrIcon (iIco0 = iIco1 = EnIcon.icoSttRun);
                 wpPrgr.SetPrgrActn (Audit.EnPfx.OpGen, Resources.frmSetup_ChkWinSvcs);
-                ServiceController[] sycCollection = ServiceController.GetServices ();
+                ServiceController[] aWinSvc = ServiceController.GetServices ();
                 Int32 iX;
                 for (iX=0; iX < Program.lsModule.Count; ++iX)
                 {
-                    CompMsi oPko = Program.lsModule[iX];
-                    if (oPko.IsMsiPak && oPko.IsChosen)
+                    CompMsi oComp = Program.lsModule[iX];
+                    if (oComp.IsMsiPak && oComp.IsChosen)
                     {
                         // A service whose name matches the package file name (text before the
                         // first '.') must not already exist. The check covers all chosen packages
                         // before any install starts, so nothing is installed when one fails.
-                        if (oPko.ModType == ModType.WinSvc)
+                        if (oComp.ModType == ModType.WinSvc)
                         {
-                            String sWinSvc = oPko.sSource;
+                            String sWinSvc = oComp.sSource;
                             sWinSvc = sWinSvc.Substring (0, sWinSvc.IndexOf ('.'));
-                            foreach (var sSvc in sycCollection)
-                                if (String.Compare (sSvc.ServiceName, sWinSvc, true) == 0)
+                            foreach (var oSvc in aWinSvc)
+                                if (String.Compare (oSvc.ServiceName, sWinSvc, true) == 0)
                                 {
                                     sInfo = String.Format (Resources.frmSetup_SvcErr,
-                                                           sSvc.ServiceName, sSvc.DisplayName, sSvc.Status,
-                                                           Application.ProductName, oPko.ProdName);
-                                    oPko.State = EnState.Failure;
-                                    Program.AddErr (oPko.AddErr (sInfo, Audit.EnLvl.Fatal));
+                                                           oSvc.ServiceName, oSvc.DisplayName, oSvc.Status,
+                                                           Application.ProductName, oComp.ProdName);
+                                    oComp.State = EnState.Failure;
+                                    Program.AddErr (oComp.AddErr (sInfo, Audit.EnLvl.Fatal));
                                     return Program.LogMsg (Audit.EnLvl.Fatal, sInfo);
                                 }
                         }
@@ -658,28 +658,28 @@ namespace WELLERIX.AppSuite
                 // last install.
                 for (iMax = iX = 0; iX < Program.lsModule.Count; ++iX)
                 {
-                    CompMsi oPko = Program.lsModule[iX];
-                    if (oPko.IsMsiPak && oPko.IsChosen)
+                    CompMsi oComp = Program.lsModule[iX];
+                    if (oComp.IsMsiPak && oComp.IsChosen)
                         ++iMax;
                 }
                 wpPrgr.SetPrgrMax (iMax);
 
                 for (iX=0; iX < Program.lsModule.Count; ++iX)
                 {
-                    CompMsi oPko = Program.lsModule[iX];
-                    if (oPko.IsMsiPak && oPko.IsChosen)
+                    CompMsi oComp = Program.lsModule[iX];
+                    if (oComp.IsMsiPak && oComp.IsChosen)
                     {
                         wpPrgr.SetPrgrIdx (iBar);
-                        wpPrgr.SetPrgrIcon (iIco1 = Program.GetIconIdx (oPko.ModType));
+                        wpPrgr.SetPrgrIcon (iIco1 = Program.GetIconIdx (oComp.ModType));
                         wpPrgr.SetPrgrActn ( Audit.EnPfx.OpGen,
                                              Resources.frmSetup_Installing,
-                                             oPko.ProdName, oPko.sVerMsi);
-                        if (!ExecMsi (Program.sAppPath, oPko, true, chVerbose.Checked, !oPko.UseFullUI))
+                                             oComp.ProdName, oComp.sVerMsi);
+                        if (!ExecMsi (Program.sAppPath, oComp, true, chVerbose.Checked, !oComp.UseFullUI))
                         {
-                            oPko.State = EnState.Failure;
+                            oComp.State = EnState.Failure;
                             return false;
                         }
-                        oPko.State = EnState.Success;
+                        oComp.State = EnState.Success;
                         wpPrgr.SetPrgrBar (++iBar);
                     }
                 }
@@ -723,8 +723,8 @@ namespace WELLERIX.AppSuite
                 Int32 iMax, iBar;
                 for (iMax = iX = 0; iX < Program.lsModule.Count; ++iX)
                 {
-                    CompMsi oPko = Program.lsModule[iX];
-                    if (oPko.IsInstalled && oPko.IsChosen && oPko.IsMsiPak)
+                    CompMsi oComp = Program.lsModule[iX];
+                    if (oComp.IsInstalled && oComp.IsChosen && oComp.IsMsiPak)
                         ++iMax;
                 }
                 wpPrgr.SetPrgrMax (iMax);
@@ -739,15 +739,15 @@ namespace WELLERIX.AppSuite
                 // first.
                 for (iX = Program.lsModule.Count-1; 0 <= iX; --iX)
                 {
-                    CompMsi oPko = Program.lsModule[iX];
-                    if (oPko.IsInstalled && oPko.IsChosen && oPko.IsMsiPak)
+                    CompMsi oComp = Program.lsModule[iX];
+                    if (oComp.IsInstalled && oComp.IsChosen && oComp.IsMsiPak)
                     {
                         wpPrgr.SetPrgrIdx (iBar);
-                        wpPrgr.SetPrgrIcon (iIco1 = Program.GetIconIdx (oPko.ModType));
+                        wpPrgr.SetPrgrIcon (iIco1 = Program.GetIconIdx (oComp.ModType));
 
-                        if (oPko.ModType == ModType.WinSvc)
+                        if (oComp.ModType == ModType.WinSvc)
                         {
-                            sWinSvc = oPko.sSource;
+                            sWinSvc = oComp.sSource;
                             sWinSvc = sWinSvc.Substring (0, sWinSvc.IndexOf ('.'));
 
                             // A service package's service is stopped before its MSI is removed. If
@@ -757,7 +757,7 @@ namespace WELLERIX.AppSuite
                             if (oSvc != null && oSvc.Status != ServiceControllerStatus.Stopped)
                             {
                                 wpPrgr.SetPrgrActn (Audit.EnPfx.OpGen, Resources.frmSetup_Stopping,
-                                                    oPko.ProdName, oPko.sVerDet);
+                                                    oComp.ProdName, oComp.sVerDet);
                                 try
                                 {
                                     WinSvcCtrl (oSvc, ServiceControllerStatus.Stopped);
@@ -773,17 +773,17 @@ namespace WELLERIX.AppSuite
 
                         wpPrgr.SetPrgrActn ( Audit.EnPfx.OpGen,
                                              Resources.frmSetup_Removing,
-                                             oPko.ProdName, oPko.sVerDet);
+                                             oComp.ProdName, oComp.sVerDet);
 
-                        if (!ExecMsi (oPko.ProdCode, oPko, false, chVerbose.Checked))
+                        if (!ExecMsi (oComp.ProdCode, oComp, false, chVerbose.Checked))
                         {
-                            oPko.State = EnState.Failure;
+                            oComp.State = EnState.Failure;
                             return false;
                         }
 
                         // st lets an upgrade mark removed packages as Removed, while a plain
                         // removal marks them Success.
-                        oPko.State = st;
+                        oComp.State = st;
                         wpPrgr.SetPrgrBar (++iBar);
                     }
                 }
@@ -1021,7 +1021,7 @@ namespace WELLERIX.AppSuite
         {
             // The timestamp gives the automatic backup file a unique name; it is used only when a
             // backup is taken.
-            String sFile = DateTime.Now.ToString ("yyyyMMdd-HHmm", CultureInfo.InvariantCulture);
+            String sStamp = DateTime.Now.ToString ("yyyyMMdd-HHmm", CultureInfo.InvariantCulture);
             Boolean bOutcome = false;
 
             try
@@ -1031,7 +1031,7 @@ namespace WELLERIX.AppSuite
 
                 // Removal stops, and the database is kept, when the prior backup fails.
                 if (oSql.CanBackup && oSql.DoBkBfor)
-                    if (!DoBackup (oSql, Resources.frmSetup_Db_Bkup_Auto, sFile, oSql.siVerDet, oSql.siBldDet, Resources.CompSql_Prior))
+                    if (!DoBackup (oSql, Resources.frmSetup_Db_Bkup_Auto, sStamp, oSql.siVerDet, oSql.siBldDet, Resources.CompSql_Prior))
                         return false;
 
                 if (oSql.IsInstalled)
@@ -1622,11 +1622,11 @@ namespace WELLERIX.AppSuite
                                 + "\tfrom\tsys.dm_db_partition_stats\r\n"
                                 + "\twhere\tobject_id = object_id('" + sTout.Replace ("'", "''") + "')"
                                 + "\tand\tindex_id < 2";
-                            using (SqlDataReader sxDr = Utils.SqlCmdExecReader (Program.oSqlCmd, CommandBehavior.SingleRow|CommandBehavior.SingleResult))
+                            using (SqlDataReader oRdr = Utils.SqlCmdExecReader (Program.oSqlCmd, CommandBehavior.SingleRow|CommandBehavior.SingleResult))
                             {
-                                if (sxDr.Read ())
+                                if (oRdr.Read ())
                                 {
-                                    iRows = sxDr.GetInt32 (0);
+                                    iRows = oRdr.GetInt32 (0);
                                     lblTbRows.Text = iRows.ToString ("N0");
                                     lblTbRows.Update ();
                                     // The timeout is BinaryRoundUp(rows) × factor / 2^20, in
@@ -1640,7 +1640,7 @@ namespace WELLERIX.AppSuite
                                     if (iTout == 0) iTout = 1;
                                     Audit.Trc (Audit.En.OpGen, "Est {0:hh\\:mm\\:ss\\.fff} ({1:N3} sec)\t{3} rows in [{2}]", new TimeSpan (0, 0, iTout), (Double)iTout, sTout, iRows);
                                 }
-                                sxDr.Close ();
+                                oRdr.Close ();
                             }
                         }
                         else

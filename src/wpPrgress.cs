@@ -60,10 +60,10 @@ namespace WELLERIX.AppSuite
 		{	imgIcon.Image = Program.oImgList.Images[ idx ];
  			imgIcon.  Update( );
 		  }
-		public void SetPrgrActn( Audit.EnPfx ti, string sFmt, params object[ ] aoArg )
+		public void SetPrgrActn( Audit.EnPfx pfx, string sFmt, params object[ ] aoArg )
 		{	lblActn.Text = string.Format( sFmt, aoArg );
  			lblActn.  Update( );
-			Audit.WriteLine( ti, lblActn.Text );
+			Audit.WriteLine( pfx, lblActn.Text );
 		  }
 		public void SetPrgrMax( int iMax )
 		{	barPrgr.Maximum = iMax;
@@ -86,14 +86,12 @@ namespace WELLERIX.AppSuite
 		/// </summary>
 		public void SetPrgrBar( int iIdx )
 		{	if      ( iIdx < barPrgr.Maximum )
-			{	int i;
-				barPrgr.Value = (i = iIdx + 1);
-				barPrgr.Value = -- i;
+			{	barPrgr.Value = iIdx + 1;
+				barPrgr.Value = iIdx;
 			  }
 		   else
 			{	barPrgr.Maximum++;
-				int i;
-				barPrgr.Value = (i = iIdx + 1);
+				barPrgr.Value = iIdx + 1;
 				barPrgr.Maximum--;
 			  }
 			barPrgr.Update( );

@@ -201,7 +201,7 @@ public partial class wpSqlApps : UserControl, IWizPage {
 	      this.Controls.Add(this.lvwItem);
 	      this.Name = "wpSqlApps";
 	      this.Size = new System.Drawing.Size(496, 250);
-	      this.Resize += new System.EventHandler(this.wpDbApps_Resize);
+	      this.Resize += new System.EventHandler(this.wpSqlApps_Resize);
 	      ((System.ComponentModel.ISupportInitialize)(this.img0)).EndInit();
 	      ((System.ComponentModel.ISupportInitialize)(this.img1)).EndInit();
 	      ((System.ComponentModel.ISupportInitialize)(this.img2)).EndInit();

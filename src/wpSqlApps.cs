@@ -44,7 +44,7 @@ public partial class wpSqlApps: UserControl, IWizPage {
 	oSql = oMsi;
 	}
 
-	void wpDbApps_Resize(object sender, EventArgs e) {
+	void wpSqlApps_Resize(object sender, EventArgs e) {
 	int iWMore = (Width - 496);
 	// Column 1 gets 140 of every 300 extra pixels; at width 796, 178 + 140*300/300 = 318. The host
 	// column takes what remains after 22 pixels are reserved.
@@ -62,7 +62,7 @@ public partial class wpSqlApps: UserControl, IWizPage {
 		sDbSess = null;
 
 		List<DbApp> aInst = DbApp.GetInst(oSql);
-		List<DbSess> aStash = DbSess.GetAll(oSql.sDbName, aInst);
+		List<DbSess> aSess = DbSess.GetAll(oSql.sDbName, aInst);
 		DbApp.sFmtDT = "yyyy-MMM-dd HH:mm";
 
 		foreach(DbApp oInst in aInst) {
@@ -89,7 +89,7 @@ public partial class wpSqlApps: UserControl, IWizPage {
 
 		// sDbSess stays null when there are no sessions; CanProceed treats null or empty as
 		// "nothing open" and lets the wizard move on.
-		foreach(DbSess oProc in aStash)
+		foreach(DbSess oProc in aSess)
 			sDbSess += oProc.ToString();
 
 		// Do autostop stuff
@@ -141,7 +141,7 @@ public partial class wpSqlApps: UserControl, IWizPage {
 		if(bDelay) Thread.Sleep(2000);
 		// The loop ends early when no database sessions remain, since a retry has nothing left to
 		// clear.
-		if(aStash.Count <= 0)
+		if(aSess.Count <= 0)
 			break;
 		// The retry counter starts at 1, so the scan runs at most twice: once, then one retry
 		// after a 1-second pause.

@@ -158,7 +158,7 @@ namespace WELLERIX.AppSuite {
 			// and saved.
 			string sConnStr = Program.oConnStr.sConn;
 
-			using (WaitCursor wplittleswheel1 = new WaitCursor(Parent.Parent, false)) {
+			using (WaitCursor oWait = new WaitCursor(Parent.Parent, false)) {
 				try {
 					WizCtl.EnableNext(false);
 					lblSqlConn.Text = string.Format(

@@ -132,51 +132,51 @@ namespace WELLERIX.AppSuite
       if (rbProd.Checked)
         {
         ulPage += Bytes( ulGWage, 0x6E);                        // 110\r  
-        ulong ulLongs = ulGWage * 2;                            // GWticks/long
-        ulPage += Bytes( ulLongs, 0x1D);                        //  29\r Argus
-        ulPage += Bytes( ulLongs * ulPflow * iQuar, 0x141);     // 321\r  Aphrodite
-        ulLongs *= 2;                                           // GWticks/int
-        ulPage += Bytes( ulLongs, 0x25E);                       // 606\r  Athena
-        ulPage += Bytes(ulLongs * 4, 0x6);                      //   6\r   HermesPages
+        ulong ulRows = ulGWage * 2;                            // GWticks/long
+        ulPage += Bytes( ulRows, 0x1D);                        //  29\r Argus
+        ulPage += Bytes( ulRows * ulPflow * iQuar, 0x141);     // 321\r  Aphrodite
+        ulRows *= 2;                                           // GWticks/int
+        ulPage += Bytes( ulRows, 0x25E);                       // 606\r  Athena
+        ulPage += Bytes(ulRows * 4, 0x6);                      //   6\r   HermesPages
         ulPage += Bytes(1024, 0x68);                            // 104\r   ESheet
         ulPage += Bytes(4096, 0x28);                            //  40\r    RealDFS
         ulPage += Bytes(ulUnits, 0x1E);                         //  30\rHadesUnits
-        ulLongs = ulUnits * 2;                                  // GWticks/short
-        ulPage += Bytes(ulLongs, 0x21);                         //  33\r Cerberus
-        ulPage += Bytes(ulLongs, 0x13);                         //  19\r  Acheron
-        ulPage += Bytes(ulLongs * 48, 0x1C);                    //  28\r   Styx
+        ulRows = ulUnits * 2;                                  // GWticks/short
+        ulPage += Bytes(ulRows, 0x21);                         //  33\r Cerberus
+        ulPage += Bytes(ulRows, 0x13);                         //  19\r  Acheron
+        ulPage += Bytes(ulRows * 48, 0x1C);                    //  28\r   Styx
         ulPage += Bytes(ulUsers, 0x27E);                        // 638\rPersephone
         ulPage += Bytes(ulUsers >> 3, 0x1D);                    //  29\rCaronPages
         if (chRtls.Checked)
           ulPage += Bytes(ulGWage << 1, 0x10C) + Bytes(ulUsers, 0x1F);  // 268 + 31
         ulPage += Bytes(ulUsers << 1, 0x18B);                   // 395\r  Hestia
-        ulLongs = ulUsers >> 6;
-        ulPage += Bytes(ulLongs, 0x13E);                        // 318\rAskrAnders
-        ulPage += Bytes(ulLongs * ulUnits, 0x8);                //   8\r     Vili
-        ulPage += Bytes(ulLongs * ulUsers, 0x0A);               //  10\r     Ve
+        ulRows = ulUsers >> 6;
+        ulPage += Bytes(ulRows, 0x13E);                        // 318\rAskrAnders
+        ulPage += Bytes(ulRows * ulUnits, 0x8);                //   8\r     Vili
+        ulPage += Bytes(ulRows * ulUsers, 0x0A);               //  10\r     Ve
         ulPage += Bytes(ulUsers * ulUnits, 0x0A);               //  10\r     Odin
         // This term is the largest by far. With 16 units, 4 turnover, 365 and 64 it is ulGWage * 1
         // 495 040 rows, so the larger picks can push later products toward ulong overflow.
-        ulLongs = ulGWage * ulUnits * ulPflow * iQuar * 64;
-        ulPage += Bytes(ulLongs, 0x25);                         //  37\rApollo
-        ulPage += Bytes(ulLongs << 1, 0x25);                    //  37\r Artemis
+        ulRows = ulGWage * ulUnits * ulPflow * iQuar * 64;
+        ulPage += Bytes(ulRows, 0x25);                         //  37\rApollo
+        ulPage += Bytes(ulRows << 1, 0x25);                    //  37\r Artemis
         ulPage += Bytes(ulCalls, 0x2D);                         //  45\r  Dionysus
-        ulLongs = ulCalls * iQuar;                              // per quarter
-        ulPage += Bytes(ulLongs, 0x21F);                        // 543\r   Ares
+        ulRows = ulCalls * iQuar;                              // per quarter
+        ulPage += Bytes(ulRows, 0x21F);                        // 543\r   Ares
         ulPage += Bytes(iQuar, 0x0C);                           //  12\r    Ripa
-        ulLongs *= ulUsers;
-        ulPage += Bytes(ulLongs, 0x8);                          //   8\rChronos
-        ulPage += Bytes(ulLongs << 2, 0x0D);                    //  13\rChronosJ
+        ulRows *= ulUsers;
+        ulPage += Bytes(ulRows, 0x8);                          //   8\rChronos
+        ulPage += Bytes(ulRows << 2, 0x0D);                    //  13\rChronosJ
         // Doubling by 8 here also carries into the four tables below and into the Rounding/Clinic
         // term.
         if (chRtls.Checked)
-          ulLongs <<= 3;                                        // 8x rows if RTLS
-        ulPage += Bytes(ulLongs << 4, 0x5F);                    //  95\rIchotical 1x
-        ulPage += Bytes(ulLongs, 0x105);                        // 261\r Lachesis 1x
-        ulPage += Bytes(ulLongs << 3, 0x2D);                    //  45\r  Atropos 1x
-        ulPage += Bytes(ulLongs << 2, 0x36);                    //  54\r  Minos 1x
+          ulRows <<= 3;                                        // 8x rows if RTLS
+        ulPage += Bytes(ulRows << 4, 0x5F);                    //  95\rIchotical 1x
+        ulPage += Bytes(ulRows, 0x105);                        // 261\r Lachesis 1x
+        ulPage += Bytes(ulRows << 3, 0x2D);                    //  45\r  Atropos 1x
+        ulPage += Bytes(ulRows << 2, 0x36);                    //  54\r  Minos 1x
         if (chClin.Checked)                                     // Rounding or Clinic
-          ulPage += Bytes(ulLongs * ulGWage << 4, 0x37);        //  55\r  ClotuhoPages
+          ulPage += Bytes(ulRows * ulGWage << 4, 0x37);        //  55\r  ClotuhoPages
 
         ulSize = ulPage;
         // The shift by 20 takes the byte count in MiB before rounding up to a power of two.

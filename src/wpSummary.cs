@@ -214,7 +214,7 @@ namespace WELLERIX.AppSuite {
          Controls.Add(lvwItem);
          Name = "wpSummary";
          Size = new System.Drawing.Size(496, 250);
-         Resize += new EventHandler(wpSummar_Resize);
+         Resize += new EventHandler(wpSummary_Resize);
          ((System.ComponentModel.ISupportInitialize)(img1)).EndInit();
          ((System.ComponentModel.ISupportInitialize)(img2)).EndInit();
          ((System.ComponentModel.ISupportInitialize)(img4)).EndInit();
@@ -250,7 +250,7 @@ namespace WELLERIX.AppSuite {
          lbl6.Text= Properties.Resources.wpComponent_AppDrd;
       }
 
-      private void wpSummar_Resize(object sender, EventArgs e) {
+      private void wpSummary_Resize(object sender, EventArgs e) {
          int mgn= Width - 496;
          // The action column grows 16 pixels per 300 beyond the 496 design width, e.g. width 796
          // gives 62 + 16 = 78.
