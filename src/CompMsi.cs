@@ -113,7 +113,7 @@ namespace WELLERIX.AppSuite
 			// IIS 7 packages need IIS metadata access and IIS major version 7 or later.
 			if (0 < (mt & ModType.Jg7))		// is IIS 7 specific
 				if (!Program.IsIisMeta
-				||	Program.iIisMaj < 7)
+				||	Program.iIisMaj < Program.icIisMin)
 					ArePrReqOk = false;
 
 			// Only the presence of these attributes counts, not their values.

@@ -138,11 +138,11 @@ namespace WELLERIX.AppSuite
 			// Width grows past the 496-pixel design size; each 300 extra pixels widen the Result
 			// column by 16, e.g. a width of 796 gives 62 + 16 = 78. Integer division drops partial
 			// steps, and a narrower page shrinks the column.
-			int iOffset = Width - 496;
-			colActn.Width = 62 + 16 * iOffset / 300;
+			int iOffset = Width - Program.icWpWidth;
+			colActn.Width = 62 + 16 * iOffset / Program.icWpScale;
 			// The Component column takes what is left after Version, Result and 22 pixels of
 			// margin, so the three columns always fill the list's width.
-			colComp.Width = lvwItem.Width - 22 - colVers.Width - colActn.Width;
+			colComp.Width = lvwItem.Width - Program.icWpScrll - colVers.Width - colActn.Width;
 		}
 		//--------------------------------------------------------------------
 		public void ShowItems()

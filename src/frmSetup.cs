@@ -1372,7 +1372,7 @@ namespace WELLERIX.AppSuite
 
             // IIS application pools are handled only on IIS 7 or later. The pool name is the
             // package file name up to its first '.'.
-            if (oMod.ModType == ModType.WebApp && 7 <= Program.iIisMaj)
+            if (oMod.ModType == ModType.WebApp && Program.icIisMin <= Program.iIisMaj)
             {
                 sAppPool = oMod.sSource;
                 sAppPool = sAppPool.Substring (0, sAppPool.IndexOf ('.'));

@@ -59,11 +59,11 @@ namespace WELLERIX.AppSuite
       // share what is left after 22 px. For example, at a width of 796, colComp is 396 and colInst
       // is 94. Integer division rounds down, and a narrower page gives a negative nPlus, which
       // shrinks the columns.
-      int nPlus = this.Width - 496;
-      this.colComp.Width = 256 + 140 * nPlus / 300;
-      this.colInst.Width = 78 + 16 * nPlus / 300;
+      int nPlus = this.Width - Program.icWpWidth;
+      this.colComp.Width = 256 + 140 * nPlus / Program.icWpScale;
+      this.colInst.Width = 78 + 16 * nPlus / Program.icWpScale;
       this.colMsi.Width = this.colVers.Width =
-      (this.lvwItem.Width - 22 - this.colComp.Width - this.colInst.Width) / 2;
+      (this.lvwItem.Width - Program.icWpScrll - this.colComp.Width - this.colInst.Width) / 2;
     }
 
     public void ShowItems()

@@ -368,15 +368,15 @@ namespace WELLERIX.AppSuite
 
 		void wpDetect_Resize(object sender, EventArgs e)
 		{
-			int iDelta = Width - 496;
+			int iDelta = Width - Program.icWpWidth;
 			// The columns grow in proportion to how far the page is wider than its designed 496
 			// pixels. At width 796 the delta is 300, so colComp becomes 396 and colInst 94.
 			// Multiplying before dividing keeps small deltas from rounding to zero, and a narrower
 			// page shrinks the columns.
-			colComp.Width = 256 + 140 * iDelta/300;
-			colInst.Width = 78 + 16 * iDelta/300;
+			colComp.Width = 256 + 140 * iDelta / Program.icWpScale;
+			colInst.Width = 78 + 16 * iDelta / Program.icWpScale;
 			// The two version columns split what is left after 22 pixels are set aside.
-			colMsi.Width = colVers.Width = (lvwItem.Width - 22 - colComp.Width - colInst.Width) / 2;
+			colMsi.Width = colVers.Width = (lvwItem.Width - Program.icWpScrll - colComp.Width - colInst.Width) / 2;
 		}
 
 

@@ -111,13 +111,13 @@ namespace WELLERIX.AppSuite {
       }
 
       private void wpMachine_Resize(object sender, EventArgs e) {
-         int mgn= Width - 496;
+         int iDelta= Width - Program.icWpWidth;
          // Widens the category column by 140 pixels for every 300 beyond the 496 design width,
          // e.g. width 796 gives 256 + 140 = 396.
-         colItem.Width= 256 + 140 * mgn / 300;
+         colItem.Width= 256 + 140 * iDelta / Program.icWpScale;
          // The two detail columns share what is left equally, with 22 pixels kept back for the
          // list border and scroll bar.
-         colDtl0.Width= colDtl1.Width= (lvwItem.Width - 22 - colItem.Width) / 2;
+         colDtl0.Width= colDtl1.Width= (lvwItem.Width - Program.icWpScrll - colItem.Width) / 2;
       }
 
       #region IWizPage
@@ -136,7 +136,7 @@ namespace WELLERIX.AppSuite {
 
          // Only one message is logged: a web server below major version 7 is reported before the
          // metabase is checked.
-         if (Program.iIisMaj < 7) { Program.LogMsg(Main.Audit.EnLvl.Verbose,
+         if (Program.iIisMaj < Program.icIisMin) { Program.LogMsg(Main.Audit.EnLvl.Verbose,
                        String.Format(Properties.Resources.wpMachine_NoWeb,
                              Properties.Resources.wpMachine_IisSvcs));
          } else if (!Program.IsIisMeta) { Program.LogMsg(Main.Audit.EnLvl.Verbose,

@@ -45,11 +45,11 @@ public partial class wpSqlApps: UserControl, IWizPage {
 	}
 
 	void wpSqlApps_Resize(object sender, EventArgs e) {
-	int iWMore = (Width - 496);
+	int iWMore = (Width - Program.icWpWidth);
 	// Column 1 gets 140 of every 300 extra pixels; at width 796, 178 + 140*300/300 = 318. The host
 	// column takes what remains after 22 pixels are reserved.
-	colComp.Width = 178 + 140*iWMore/300;
-	colHost.Width = lvwItem.Width - 22 - colComp.Width - colStrt.Width - col_PID.Width - colLast.Width;
+	colComp.Width = 178 + 140*iWMore / Program.icWpScale;
+	colHost.Width = lvwItem.Width - Program.icWpScrll - colComp.Width - colStrt.Width - col_PID.Width - colLast.Width;
 	}
 
 	public void ShowItems(Boolean bAutoSkip, Boolean bDelay) {

@@ -108,7 +108,7 @@ namespace WELLERIX.AppSuite {
 					}
 					// One-shot timer: fires once after 63 ms (period -1 means no repeat), then the
 					// callback disposes it and drops the refreshed list open.
-					oTimer = new System.Threading.Timer(oTimer_Elapsed, null, 63, -1);
+					oTimer = new System.Threading.Timer(oTimer_Elapsed, null, 63, Timeout.Infinite);
 				}
 				catch (Exception ex) {
 					ConnStr.ShowEx(this, ex, null);

@@ -197,10 +197,10 @@ namespace WELLERIX.AppSuite
       else
         {
         // Demo uses fixed minimal sizes and SIMPLE recovery, whatever the input controls show.
-        oSql.iSizeDat = 32;                                        // 32\r assigned to HadesDB (minimum)
-        oSql.iGrowDat = 8;
-        oSql.iSizeLog = 8;                                         //  8\r assigned to HadesLog (minimum)
-        oSql.iGrowLog = 8;
+        oSql.iSizeDat = CompSql.icSizeDat;                         // 32\r assigned to HadesDB (minimum)
+        oSql.iGrowDat = CompSql.icGrowDat;
+        oSql.iSizeLog = CompSql.icSizeLog;                         //  8\r assigned to HadesLog (minimum)
+        oSql.iGrowLog = CompSql.icGrowLog;
         oSql.tiRcvr = ConnStr.EnRM.SIMPLE;
         }//end if prod
 
@@ -293,7 +293,7 @@ namespace WELLERIX.AppSuite
         StringBuilder sb = new StringBuilder("Chosen MODE:\t" + (rbDemo.Checked ? "DEMO" : "PROD") + "  ");
         // The header is padded with dashes and then cut to exactly 112 characters, for a
         // fixed-width summary line.
-        return sb.Append('-',112).ToString().Substring(0,112) + Environment.NewLine;
+        return sb.Append('-',Program.icDashLen).ToString().Substring(0,Program.icDashLen) + Environment.NewLine;
         }
       } //------------------ END: IWizPage.Summary
     #endregion

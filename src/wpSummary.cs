@@ -251,12 +251,12 @@ namespace WELLERIX.AppSuite {
       }
 
       private void wpSummary_Resize(object sender, EventArgs e) {
-         int mgn= Width - 496;
+         int iDelta= Width - Program.icWpWidth;
          // The action column grows 16 pixels per 300 beyond the 496 design width, e.g. width 796
          // gives 62 + 16 = 78.
-         colActn.Width= 62 + 16 * mgn / 300;
+         colActn.Width= 62 + 16 * iDelta / Program.icWpScale;
          // The component column takes the rest, keeping 22 pixels back for border and scroll bar.
-         colComp.Width= lvwItem.Width - 22 - colVers.Width - colActn.Width;
+         colComp.Width= lvwItem.Width - Program.icWpScrll - colVers.Width - colActn.Width;
       }
 
       /// <summary>Show component descriptioans</summary>
