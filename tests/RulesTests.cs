@@ -6,7 +6,7 @@ using Xunit;
 namespace Setup.Tests
 	{
 	/// <summary>
-	/// Rules the jobs rest on: upgrade detection, sizes and timeouts, the stored connection, licence ids.
+	/// Rules the wizard rests on: upgrade detection, sizes and timeouts, the stored connection, licence ids.
 	/// </summary>
 	public class RulesTests
 		{

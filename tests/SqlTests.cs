@@ -14,7 +14,7 @@ using Xunit;
 namespace Setup.Tests
 	{
 	/// <summary>
-	/// The SQL jobs against the SQL Server stand-in, first run in single-DB mode: host, size and data
+	/// The SQL work against the SQL Server stand-in, first run in single-DB mode: host, size and data
 	/// pages, summary, install, apps page, upgrade, a failing upgrade, remove. Each test works on a
 	/// database of its own name, typed on the SQL data page, drops it with its backups, and puts
 	/// the suite's registry key back as it found it: the databases that the wizard installed stay.
